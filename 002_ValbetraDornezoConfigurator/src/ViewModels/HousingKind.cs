@@ -1,0 +1,11 @@
+namespace Valbetra.Dornezo.Configurator.ViewModels
+{
+    public enum HousingKind
+    {
+        /// <summary>
+        /// Social is 0, so it is also the default value.
+        /// </summary>
+        Social = 0,
+        NonSocial = 1,
+    }
+}

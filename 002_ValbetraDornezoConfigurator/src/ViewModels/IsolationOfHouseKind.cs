@@ -1,0 +1,11 @@
+namespace Valbetra.Dornezo.Configurator.ViewModels
+{
+    public enum IsolationOfHouseKind
+    {
+        /// <summary>
+        /// Good is 0, so it is also the default value.
+        /// </summary>
+        Good = 0,
+        Poor = 1,
+    }
+}
