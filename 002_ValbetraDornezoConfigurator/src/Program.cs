@@ -7,6 +7,7 @@ using Valbetra.Dornezo.Configurator.View;
 using Valbetra.Dornezo.Configurator.ViewModels;
 using Valbetra.Dornezo.Core;
 using NLog;
+using Unity;
 
 namespace Valbetra.Dornezo.Configurator
 {

@@ -5,7 +5,8 @@ using Valbetra.Dornezo.Configurator.View;
 using Valbetra.Dornezo.Configurator.ViewModels;
 using Valbetra.Dornezo.Configurator.Models;
 using Valbetra.Dornezo.Configurator.Policy;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 
 namespace Valbetra.Dornezo.Configurator
 {

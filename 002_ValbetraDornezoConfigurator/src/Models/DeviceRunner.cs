@@ -12,7 +12,7 @@ using Ektos.Communication.Modbus.DataTypes;
 using Ektos.Communication.Modbus.Messages;
 using Ektos.Communication.Modbus.Transports;
 using Ektos.Communication.Serial;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 
 namespace Valbetra.Dornezo.Configurator.Models

@@ -179,6 +179,12 @@ namespace Valbetra.Dornezo.Configurator.Models {
         private readonly uint[] _buffer;
         private readonly UIntRtdbRow[] _rawChars;
 
+        public StringRtdbDataHandler(params UIntRtdbRow[] rawChars)
+            : base(rawChars) {
+            _rawChars = rawChars;
+            _buffer = new uint[rawChars.Length];
+        }
+
         /// <summary>
         ///     Value
         /// </summary>

@@ -17,6 +17,11 @@ namespace Valbetra.Dornezo.Configurator.Models
         None = 0,
 
         /// <summary>
+        /// the week program does nothing this hour, as None
+        /// </summary>
+        Off = None,
+
+        /// <summary>
         /// 
         /// обороты вентилятора - шаг 1
         /// В демо - режиме 3
@@ -29,6 +34,11 @@ namespace Valbetra.Dornezo.Configurator.Models
         /// В демо - режиме 2
         /// </summary>
         FanStep2 = 2,
+
+        /// <summary>
+        /// the normal ventilation level, fan step 2 (the demo week program)
+        /// </summary>
+        Comfort = FanStep2,
 
         /// <summary>
         /// 

@@ -1,5 +1,5 @@
 using GalaSoft.MvvmLight;
-using Microsoft.Practices.Unity;
+using Unity;
 using Valbetra.Dornezo.Core;
 using Valbetra.Dornezo.Configurator.ViewModels;
 

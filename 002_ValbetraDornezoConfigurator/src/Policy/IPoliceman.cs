@@ -21,7 +21,7 @@ namespace Valbetra.Dornezo.Configurator.Policy
         /// </summary>
         /// <param name="value">Busy flag to set</param>
         /// <param name="filter">Entities to mark</param>
-        void SetBusy(bool value, CitizenId[] filter);
+        void SetBusy(bool value, params CitizenId[] filter);
 
         /// <summary>
         /// Set actual role

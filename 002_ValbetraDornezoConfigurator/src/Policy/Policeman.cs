@@ -199,7 +199,7 @@ namespace Valbetra.Dornezo.Configurator.Policy {
         /// Sets IsBusy on all registered citizens except those whose id is in filter. A null or
         /// empty filter affects every citizen. The role and rules play no part here.
         /// </summary>
-        public void SetBusy(bool value, CitizenId[] filter = null) {
+        public void SetBusy(bool value, params CitizenId[] filter) {
             try {
                 foreach (var ct in tabs)
                     if (filter == null || !filter.Contains(ct.Id))

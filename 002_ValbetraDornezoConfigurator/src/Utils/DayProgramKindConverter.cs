@@ -40,7 +40,7 @@ namespace Valbetra.Dornezo.Configurator.Utils {
                 case DayProgramKind.WorkDay:
                     return Resources.WeekProgramEditor_WorkDaysColumnHeader;
                 case DayProgramKind.WeekandDay:
-                    return Resources.WeekProgramEditor_WeekendColumnHeader;
+                    return ResourcesUniq.WeekProgramEditor_WeekendColumnHeader;
                 // Any DayProgramKind value not listed here throws, so adding a member to the enum
                 // needs a matching case.
                 default:

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using C1.WPF.DateTimeEditors;
 using Microsoft.Windows.Controls;
-using Valbetra.Dornezo.Configurator.Helper;
 using Valbetra.Dornezo.Configurator.View.Controls;
 
 namespace Valbetra.Dornezo.Configurator.View

@@ -5,7 +5,7 @@ using Valbetra.Dornezo.Configurator.Models;
 using Valbetra.Dornezo.Core;
 using Valbetra.Dornezo.Rtdb;
 using Valbetra.Dornezo.Rtdb.Models;
-using Microsoft.Practices.Unity;
+using Unity;
 using Valbetra.Dornezo.Configurator.Policy;
 
 namespace Valbetra.Dornezo.Configurator.ViewModels

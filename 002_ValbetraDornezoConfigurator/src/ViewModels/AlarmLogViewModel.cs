@@ -7,7 +7,7 @@ using Valbetra.Dornezo.Configurator.Policy;
 using Valbetra.Dornezo.Core;
 using Valbetra.Dornezo.Rtdb.Logs;
 using GalaSoft.MvvmLight.Command;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Windows.Threading;
 
 namespace Valbetra.Dornezo.Configurator.ViewModels

@@ -6,7 +6,7 @@ using Valbetra.Dornezo.Core.Containers;
 using Valbetra.Dornezo.Rtdb;
 using Valbetra.Dornezo.Rtdb.Models;
 using Ektos.Communication.Core;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using Valbetra.Dornezo.Configurator.Core;
 using Valbetra.Dornezo.Configurator.Models;
 using Valbetra.Dornezo.Configurator.Policy;
 using Valbetra.Dornezo.Configurator.Properties;
@@ -11,7 +10,7 @@ using Valbetra.Dornezo.Core;
 using Valbetra.Dornezo.Rtdb;
 using Valbetra.Dornezo.Rtdb.Models;
 using GalaSoft.MvvmLight.Command;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Valbetra.Dornezo.Configurator.ViewModels
 {

@@ -13,6 +13,16 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         /// <summary>
         /// шаг калибровки, еженедельная
         /// </summary>
-        Weekly
+        Weekly,
+
+        /// <summary>
+        /// the first entry of the calibration log: the initial calibration
+        /// </summary>
+        LastState = Initial,
+
+        /// <summary>
+        /// every later entry of the calibration log: a weekly calibration
+        /// </summary>
+        PreviousState = Weekly
     }
 }

@@ -10,7 +10,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
     using GalaSoft.MvvmLight;
     using GalaSoft.MvvmLight.Command;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using Core;
     using Models;

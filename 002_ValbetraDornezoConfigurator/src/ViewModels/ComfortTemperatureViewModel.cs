@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Valbetra.Dornezo.Configurator.Policy;
-using Microsoft.Practices.Unity;
+using Unity;
 using Valbetra.Dornezo.Rtdb;
 using Valbetra.Dornezo.Configurator.Models;
 using Valbetra.Dornezo.Core;

@@ -2,15 +2,13 @@ using System;
 using System.Windows;
 using Valbetra.Dornezo.Configurator.Models;
 using Valbetra.Dornezo.Configurator.Properties;
-using Valbetra.Dornezo.Core.Entities;
 using Valbetra.Dornezo.Rtdb;
-using Valbetra.Dornezo.Rtdb.Events;
 using System.ComponentModel;
 using System.Windows.Threading;
 using Valbetra.Dornezo.Configurator.Policy;
 using Valbetra.Dornezo.Core;
 using GalaSoft.MvvmLight;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Valbetra.Dornezo.Configurator.ViewModels
 {

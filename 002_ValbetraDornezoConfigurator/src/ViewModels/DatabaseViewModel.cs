@@ -13,7 +13,7 @@ using Valbetra.Dornezo.Core.Exceptions;
 using Valbetra.Dornezo.Rtdb;
 using Valbetra.Dornezo.Rtdb.Models;
 using GalaSoft.MvvmLight.Command;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Win32;
 using NLog;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Valbetra.Dornezo.Configurator.Policy;
 using Valbetra.Dornezo.Rtdb;
-using Microsoft.Practices.Unity;
+using Unity;
 using Valbetra.Dornezo.Configurator.Models;
 using Valbetra.Dornezo.Core;
 using Valbetra.Dornezo.Rtdb.Models;

@@ -8,7 +8,7 @@ using Valbetra.Dornezo.Core;
 using Valbetra.Dornezo.Rtdb;
 using Valbetra.Dornezo.Rtdb.Models;
 using GalaSoft.MvvmLight.Command;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Valbetra.Dornezo.Configurator.ViewModels
 {

@@ -5,7 +5,7 @@ using Valbetra.Dornezo.Configurator.Policy;
 using Valbetra.Dornezo.Core;
 using Valbetra.Dornezo.Rtdb;
 using Valbetra.Dornezo.Rtdb.Models;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Valbetra.Dornezo.Configurator.ViewModels
 {

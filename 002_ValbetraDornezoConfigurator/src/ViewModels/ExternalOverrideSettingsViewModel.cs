@@ -2,13 +2,12 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 {
 	using System.Collections.Generic;
 	using System.Collections.ObjectModel;
-	using Valbetra.Dornezo.Configurator.Controls;
 	using Valbetra.Dornezo.Configurator.Models;
 	using Valbetra.Dornezo.Configurator.Policy;
 	using Valbetra.Dornezo.Core;
 	using Valbetra.Dornezo.Rtdb;
 	using Valbetra.Dornezo.Rtdb.Models;
-	using Microsoft.Practices.Unity;
+	using Unity;
 	using Properties;
 
 	/// <summary>

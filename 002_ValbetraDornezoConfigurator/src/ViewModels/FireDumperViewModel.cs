@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using Valbetra.Dornezo.Configurator.Models;
 using GalaSoft.MvvmLight.Command;
-using Microsoft.Practices.Unity;
+using Unity;
 using Valbetra.Dornezo.Core;
 using Valbetra.Dornezo.Rtdb;
 using Valbetra.Dornezo.Rtdb.Logs;

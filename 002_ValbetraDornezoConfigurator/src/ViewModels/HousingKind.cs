@@ -7,5 +7,10 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         /// </summary>
         Social = 0,
         NonSocial = 1,
+
+        /// <summary>
+        /// no kind chosen
+        /// </summary>
+        Unknown = -1,
     }
 }

@@ -7,5 +7,11 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         /// </summary>
         Good = 0,
         Poor = 1,
+
+        /// <summary>
+        /// no kind chosen or matched
+        /// </summary>
+        Unknown = -1,
+        NotDefined = Unknown,
     }
 }

@@ -5,7 +5,7 @@ using Valbetra.Dornezo.Configurator.Models;
 using Valbetra.Dornezo.Configurator.Policy;
 using Valbetra.Dornezo.Core;
 using GalaSoft.MvvmLight.Command;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 
 namespace Valbetra.Dornezo.Configurator.ViewModels

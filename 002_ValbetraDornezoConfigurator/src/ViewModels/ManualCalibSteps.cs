@@ -16,5 +16,6 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         AnjSp = 8,
         Exit = 9,
         Repeat = 10,
+        Last = Repeat,
     }
 }

@@ -4,7 +4,7 @@ using Valbetra.Dornezo.Configurator.Properties;
 using Valbetra.Dornezo.Core;
 using Valbetra.Dornezo.Rtdb;
 using GalaSoft.MvvmLight.Command;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -4,14 +4,13 @@ using System.ComponentModel;
 using System.Windows.Input;
 using System.Windows.Media;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 using GalaSoft.MvvmLight.Command;
 
 using Valbetra.Dornezo.Configurator.Models;
 using Valbetra.Dornezo.Configurator.Policy;
 using Valbetra.Dornezo.Configurator.Properties;
-using Valbetra.Dornezo.Configurator.Utilities;
 
 using Valbetra.Dornezo.Core;
 

@@ -16,7 +16,7 @@ using Valbetra.Dornezo.Rtdb;
 using Valbetra.Dornezo.Rtdb.Logs;
 using Valbetra.Dornezo.Rtdb.Models;
 using GalaSoft.MvvmLight.Command;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Win32;
 // ReSharper disable UnusedMember.Local
 

@@ -5,7 +5,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
   using System.Windows.Input;
   using Core;
   using GalaSoft.MvvmLight.Command;
-  using Microsoft.Practices.Unity;
+  using Unity;
   using Models;
   using Policy;
   using Rtdb;

@@ -14,20 +14,12 @@ using System.Windows.Controls;
 using Valbetra.Dornezo.Rtdb.Models;
 using Valbetra.Dornezo.Configurator.Properties;
 using System.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 using Valbetra.Dornezo.Configurator.Models;
 using System.Windows.Resources;
 
 namespace Valbetra.Dornezo.Configurator.ViewModels
 {
-    public class VocSetpointItemViewModel : EnumItemViewModel<VocSetPointKind>
-    {
-        #region Construct
-        public VocSetpointItemViewModel()
-        { }
-        #endregion
-    }
-
     /// <summary>
     /// /        SettingsViewModel class
     /// </summary>

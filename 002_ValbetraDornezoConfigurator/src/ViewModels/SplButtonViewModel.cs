@@ -2,7 +2,7 @@ using System;
 using Valbetra.Dornezo.Configurator.Models;
 using Valbetra.Dornezo.Configurator.Policy;
 using Valbetra.Dornezo.Core;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Valbetra.Dornezo.Configurator.ViewModels
 {

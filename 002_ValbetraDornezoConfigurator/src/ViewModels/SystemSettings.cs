@@ -3,7 +3,7 @@ using Valbetra.Dornezo.Configurator.Utils;
 using Valbetra.Dornezo.Core;
 using Valbetra.Dornezo.Rtdb;
 using Valbetra.Dornezo.Rtdb.Models;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 using System;
 using System.Collections.Generic;

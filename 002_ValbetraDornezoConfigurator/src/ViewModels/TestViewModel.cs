@@ -6,7 +6,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
   using System.Windows.Input;
   using Core;
   using Valbetra.Dornezo.Configurator.Models;
-  using Microsoft.Practices.Unity;
+  using Unity;
   using Policy;
   using Rtdb;
 

@@ -8,7 +8,7 @@ using Valbetra.Dornezo.Rtdb;
 using Valbetra.Dornezo.Rtdb.Logs;
 using Valbetra.Dornezo.Rtdb.Models;
 using Valbetra.Dornezo.Configurator.Utils;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Windows.Forms;
 
 namespace Valbetra.Dornezo.Configurator.Models.Boards {
