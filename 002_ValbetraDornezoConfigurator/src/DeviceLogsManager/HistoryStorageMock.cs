@@ -2,6 +2,9 @@ namespace Valbetra.Dornezo.Configurator.DeviceLogsManager
 {
     #region Using Directives.
 
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
     using Rtdb.Logs;
     #endregion
 
@@ -14,6 +17,12 @@ namespace Valbetra.Dornezo.Configurator.DeviceLogsManager
         /// запиь в хранилише
         /// </summary>
         public int Count => 5;
+
+        /// <summary>
+        /// пять записей, по одной в час до текущего момента
+        /// </summary>
+        public IEnumerable<HistoryLogEntry> Entries =>
+            Enumerable.Range(0, Count).Select(i => new HistoryLogEntry(DateTime.Now.AddHours(i - Count + 1)));
 
         /// <summary>
         /// сортировать по времени

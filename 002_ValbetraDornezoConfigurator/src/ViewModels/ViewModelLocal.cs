@@ -7,12 +7,15 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 #pragma warning disable CA1030 // Используйте события, там, где это необходимо
 
   /// <summary>
-  /// The overrides only forward to ViewModelBase. They carry Localizable(false), so property-name
+  /// RaisePropertyChanged forwards to ViewModelBase; RaisePropertyChanging raises this class's own
+  /// PropertyChanging, which ViewModelBase lacks. They carry Localizable(false), so property-name
   /// strings passed through them are not marked as text to translate.
   /// </summary>
   [Localizable(true)]
-  public class ViewModelLocal : ViewModelBase
+  public class ViewModelLocal : ViewModelBase, INotifyPropertyChanging
   {
+    public event PropertyChangingEventHandler PropertyChanging;
+
     [Localizable(true)]
     public override String ToString()
     {
@@ -20,15 +23,15 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
     }
 
     [Localizable(false)]
-    protected override void RaisePropertyChanged(String propertyName)
+    public override void RaisePropertyChanged(String propertyName)
     {
       base.RaisePropertyChanged(propertyName);
     }
 
     [Localizable(false)]
-    protected override void RaisePropertyChanging(String propertyName)
+    protected void RaisePropertyChanging(String propertyName)
     {
-      base.RaisePropertyChanging(propertyName);
+      PropertyChanging?.Invoke(this, new PropertyChangingEventArgs(propertyName));
     }
   }
 

@@ -1,0 +1,13 @@
+namespace Valbetra.Dornezo.Rtdb
+{
+    /// <summary>
+    /// How the configurator may use a parameter. The schema itself only uses ReadOnly and
+    /// ReadWrite.
+    /// </summary>
+    public enum ParameterAccess
+    {
+        ReadOnly,
+        ReadWrite,
+        Writable
+    }
+}
