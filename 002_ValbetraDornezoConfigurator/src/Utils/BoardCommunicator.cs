@@ -311,7 +311,7 @@ namespace Valbetra.Dornezo.Configurator.Utils
             var handler = ParamsDataReaded;
             if (handler != null)
             {
-                _dispatcher.BeginInvoke(
+                _dispatcher.BeginInvoke(DispatcherPriority.Normal,
                     new Action(() => handler.Invoke(prd.ToArray())));
             }
         }
@@ -321,7 +321,7 @@ namespace Valbetra.Dornezo.Configurator.Utils
             var handler = LoadProgress;
             if (handler != null)
             {
-                _dispatcher.BeginInvoke(
+                _dispatcher.BeginInvoke(DispatcherPriority.Normal,
                     new Action(() => handler.Invoke(progress)));
             }
         }
@@ -331,7 +331,7 @@ namespace Valbetra.Dornezo.Configurator.Utils
             var handler = SealReaded;
             if (handler != null)
             {
-                _dispatcher.BeginInvoke(
+                _dispatcher.BeginInvoke(DispatcherPriority.Normal,
                     new Action(() => handler.Invoke(entry)));
             }
         }
@@ -341,7 +341,7 @@ namespace Valbetra.Dornezo.Configurator.Utils
             var handler = WeekProgramReaded;
             if (handler != null)
             {
-                _dispatcher.BeginInvoke(
+                _dispatcher.BeginInvoke(DispatcherPriority.Normal,
                     new Action(() => handler.Invoke(wpc)));
             }
         }
@@ -453,7 +453,7 @@ namespace Valbetra.Dornezo.Configurator.Utils
                         var ahandler = AlarmLogReaded;
                         if (ahandler != null)
                         {
-                            _dispatcher.BeginInvoke(
+                            _dispatcher.BeginInvoke(DispatcherPriority.Normal,
                                 new Action(() => ahandler.Invoke(this, new AlarmLogReadedEventArgs(entryA))));
                         }
 
@@ -471,7 +471,7 @@ namespace Valbetra.Dornezo.Configurator.Utils
                         var hhadler = HistoryLogReaded;
                         if (hhadler != null)
                         {
-                            _dispatcher.BeginInvoke(
+                            _dispatcher.BeginInvoke(DispatcherPriority.Normal,
                                 new Action(() => hhadler.Invoke(this, new HistoryLogReadedEventArgs(entryH))));
                         }
                         break;
@@ -483,7 +483,7 @@ namespace Valbetra.Dornezo.Configurator.Utils
                         var chandler = CalibrationLogReaded;
                         if (chandler != null)
                         {
-                            _dispatcher.BeginInvoke(
+                            _dispatcher.BeginInvoke(DispatcherPriority.Normal,
                                 new Action(() => chandler.Invoke(this, new CalibrationLogReadedEventArgs(entryC))));
                         }
                         break;
@@ -495,7 +495,7 @@ namespace Valbetra.Dornezo.Configurator.Utils
                         var fhandler = FPCTestLogReaded;
                         if (fhandler != null)
                         {
-                            _dispatcher.BeginInvoke(
+                            _dispatcher.BeginInvoke(DispatcherPriority.Normal,
                                 new Action(() => fhandler.Invoke(this, new FPCTestLogReadedEventArgs(entryF))));
                         }
                         break;

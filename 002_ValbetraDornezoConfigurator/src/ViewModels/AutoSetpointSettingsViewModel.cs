@@ -772,12 +772,12 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             return new[]
             {
                 new ParameterRawData(ParameterNames.RhSetpoint, RtdbDataConverter.ToRaw((int)demand)),
-                new ParameterRawData(ParameterNames.prmPPM1External, RtdbDataConverter.ToRaw(_currentSetpointState.Voc.Ppm1)),
-                new ParameterRawData(ParameterNames.prmPPM2External, RtdbDataConverter.ToRaw(_currentSetpointState.Voc.Ppm2)),
-                new ParameterRawData(ParameterNames.prmPPM3External, RtdbDataConverter.ToRaw(_currentSetpointState.Voc.Ppm3)),
-                new ParameterRawData(ParameterNames.prmPPM1Unit, RtdbDataConverter.ToRaw(_currentSetpointStateCo2.Co2.Ppm1)),
-                new ParameterRawData(ParameterNames.prmPPM2Unit, RtdbDataConverter.ToRaw(_currentSetpointStateCo2.Co2.Ppm2)),
-                new ParameterRawData(ParameterNames.prmPPM3Unit, RtdbDataConverter.ToRaw(_currentSetpointStateCo2.Co2.Ppm3)),
+                new ParameterRawData(ParameterNames.prmPPM1Unit, RtdbDataConverter.ToRaw(_currentSetpointState.Voc.Ppm1)),
+                new ParameterRawData(ParameterNames.prmPPM2Unit, RtdbDataConverter.ToRaw(_currentSetpointState.Voc.Ppm2)),
+                new ParameterRawData(ParameterNames.prmPPM3Unit, RtdbDataConverter.ToRaw(_currentSetpointState.Voc.Ppm3)),
+                new ParameterRawData(ParameterNames.prmPPM1External, RtdbDataConverter.ToRaw(_currentSetpointStateCo2.Co2.Ppm1)),
+                new ParameterRawData(ParameterNames.prmPPM2External, RtdbDataConverter.ToRaw(_currentSetpointStateCo2.Co2.Ppm2)),
+                new ParameterRawData(ParameterNames.prmPPM3External, RtdbDataConverter.ToRaw(_currentSetpointStateCo2.Co2.Ppm3)),
                 new ParameterRawData(ParameterNames.prmDemandTempControllerEnable, RtdbDataConverter.ToRaw(DemandTempControllerEnable ? 1 : 0)),
                 new ParameterRawData(ParameterNames.prmDemandTempControllerPBand, RtdbDataConverter.ToRaw(DemandPBand.Value)),
                 new ParameterRawData(ParameterNames.RHSetpointSummer, RtdbDataConverter.ToRaw((int)demandsummer)),

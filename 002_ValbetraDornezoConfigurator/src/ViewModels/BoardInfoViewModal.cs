@@ -1,20 +1,24 @@
 using Valbetra.Dornezo.Configurator.Models;
 using Valbetra.Dornezo.Configurator.Policy;
 using Valbetra.Dornezo.Configurator.Properties;
+using Valbetra.Dornezo.Configurator.Utils;
 using Valbetra.Dornezo.Core;
 using Valbetra.Dornezo.Core.Containers;
 using Valbetra.Dornezo.Rtdb;
 using Valbetra.Dornezo.Rtdb.Models;
 using Ektos.Communication.Core;
+using GalaSoft.MvvmLight.Command;
 using Unity;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Input;
+using System.Xml.Linq;
 
 namespace Valbetra.Dornezo.Configurator.ViewModels
 {
@@ -86,6 +90,110 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         private int systemBoardId;
 
         #endregion
+
+        public BoardInfoViewModal()
+            : base(CitizenId.TabMain)
+        {
+            _systemSettings = InstanceManager.Container.Resolve<ISystemSettings>();
+            _serialNumberFunction = new SerialNumberFunctionCitizen(this);
+            _dateTimeExpFunction = new ResetDateTimeExplosionFunctionCitizen(this);
+            _fiveMinetsTimeSpan = new TimeSpan(0, 5, 0);
+            _currentTimeZone = TimeZoneInfo.Local;
+            ShowMessage = true;
+            _isStep1 = true;
+
+            _hac1BrdComponent = new BoardComponentViewModel(Models.BoardComponents.Hac1) { IsSelected = false };
+
+            // _bypassVm and _preheaterBrdComponent are shared between BoardComponents and
+            // Components, so one tick updates both lists. The servoflow entry in Components is a
+            // separate instance from _servoflowBrdComponent.
+            _bypassVm = new BoardComponentViewModel(Models.BoardComponents.Bypass) { IsSelected = false, ComponentVisibility = _systemSettings.CustomerSettings.IsBypassInclude ? Visibility.Visible : Visibility.Collapsed };
+            _servoflowBrdComponent = new BoardComponentViewModel(Models.BoardComponents.Servoflow) { IsSelected = false, ComponentVisibility = _systemSettings.CustomerSettings.IsServoflowInclude ? Visibility.Visible : Visibility.Collapsed };
+            _preheaterBrdComponent = new BoardComponentViewModel(Models.BoardComponents.IntPreheater) { IsSelected = false, ComponentVisibility = _systemSettings.CustomerSettings.IsPreheaterInclude ? Visibility.Visible : Visibility.Collapsed };
+            BoardComponents = new BoardComponentViewModel[]
+            {
+                new BoardComponentViewModel(Models.BoardComponents.Fp1) { IsSelected = false },
+                new BoardComponentViewModel(Models.BoardComponents.Week) { IsSelected = false },
+                _bypassVm,
+                _preheaterBrdComponent,
+                _servoflowBrdComponent,
+                new BoardComponentViewModel(Models.BoardComponents.RhSens) { IsSelected = false },
+                new BoardComponentViewModel(Models.BoardComponents.VocSens) { IsSelected = false },
+                new BoardComponentViewModel(Models.BoardComponents.ExtOverride) { IsSelected = false },
+                new BoardComponentViewModel(Models.BoardComponents.Hrc2) { IsSelected = false },
+                new BoardComponentViewModel(Models.BoardComponents.Apps) { IsSelected = false },
+                new BoardComponentViewModel(Models.BoardComponents.ZigBee) { IsSelected = false }
+            };
+
+            Components = new IComponentViewModel[]
+            {
+                new SwitchComponentViewModel(SwitchComponentViewModel.SwitchId.A) { IsSelected = false },
+                new SwitchComponentViewModel(SwitchComponentViewModel.SwitchId.B) { IsSelected = false },
+                new BoardComponentViewModel(Models.BoardComponents.VocSens) { IsSelected = false },
+                _bypassVm,
+                _preheaterBrdComponent,
+                new BoardComponentViewModel(Models.BoardComponents.Servoflow) { IsSelected = false, ComponentVisibility = _systemSettings.CustomerSettings.IsServoflowInclude ? Visibility.Visible : Visibility.Collapsed },
+                new BoardComponentViewModel(Models.BoardComponents.RhSens) { IsSelected = false },
+            };
+
+            Hac1Components = new IComponentViewModel[]
+            {
+                new Hac1ComponentsViewModel(Models.Components.CO2Sensor) { IsSelected = false },
+                new Hac1ComponentsViewModel(Models.Components.Hygrostat) { IsSelected = false },
+                new Hac1ComponentsViewModel(Models.Components.PreHeater) { IsSelected = false, ComponentVisibility = _systemSettings.CustomerSettings.IsPreheaterInclude ? Visibility.Visible : Visibility.Collapsed },
+                new Hac1ComponentsViewModel(Models.Components.PreCooler) { IsSelected = false },
+                new Hac1ComponentsViewModel(Models.Components.AfterHeater) { IsSelected = false },
+                new Hac1ComponentsViewModel(Models.Components.AfterCooler) { IsSelected = false }
+            };
+
+            _brds = new List<BoardSystem>();
+            foreach (var brd in _systemSettings.UnitsSettings)
+            {
+                _brds.Add(new BoardSystem(brd.UnitId, brd.UnitName));
+            }
+
+            DateTimeCommand = new RelayCommand(() => OnSetNewDateTimeValue(DateTime.Now));
+            ResetExploitationDateCommand = new RelayCommand(RaiseExploitationDateTimeReset);
+            ResetFilterTimeCommand = new RelayCommand(OnResetFilterTimeCommand);
+            SaveSettingsCommand = new RelayCommand(OnSave);
+            Step2Command = new RelayCommand(OnStep2);
+            Step3Command = new RelayCommand(OnStep3);
+            Step4Command = new RelayCommand(OnStep4);
+            RestartAppCommand = new RelayCommand(OnRestartApp);
+
+            SystemModeViewModel = new SplButtonViewModel();
+            SystemModeViewModel.TakeMode += OnModeChanged;
+
+            // The clock starts as in sync so that no warning shows before the first board time is
+            // read.
+            IsDataTimeSync = true;
+            _boardWorkTime = TimeSpan.Zero;
+
+            StreamReader sr = new StreamReader(System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/EvdaNo;component/Resource/WeekPrograms.xml")).Stream);
+            var weekprogramdoc = XDocument.Load(sr);
+            sr.Close();
+
+            _wp11View = new WeekProgram11ViewModel(WeekProgramNumbers.P11, Resources.WeekPrograms_ProgramCaption + 11);
+
+            // Program 11 is appended after the parsed programs, so the collection is never empty
+            // and _programs[0] below is always valid.
+            _programs = new ObservableCollection<BaseWeekProgramViewModel>(WeekProgramsParser.Parse(weekprogramdoc))
+            {
+                _wp11View
+            };
+            _currentProgram = _programs[0];
+
+            WeekProgramEditorViewModel = InstanceManager.Container.Resolve<WeekProgramEditorViewModel>();
+            NetworkSettingsViewModel = InstanceManager.Container.Resolve<NetworkSettingsViewModel>();
+            NMac = new MacAddressViewModel();
+            _fanDemandSetting = new FanStepViewModel(ParameterNames.FanSpeedMinInDemand, Resources.Settings_System_FanDemandCaption) { IsEditable = true, IsOldVersion = false };
+
+            var loadFinished = new InformedObject(ApplicationEventTypes.LoadFinished);
+            loadFinished.Informed += LoadFinishedInformed;
+            InformedObjects = new[] { loadFinished };
+
+            _boardSerialNumber = "";
+        }
 
         /// <summary>
         /// Clearing the calibration notice first means it shows only for the current check. Reset

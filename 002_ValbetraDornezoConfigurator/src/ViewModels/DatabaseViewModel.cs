@@ -356,7 +356,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                 Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
                 App.UserFolder,
                 "SystemSettings",
-                string.Format(Settings.Default.UnitDefaultRtdbName, systemSettings.GetUnitSettings(systemBoardId).FullUnitName));
+                string.Format(Settings.Default.UnitDefaultRtdbName, systemSettings.GetUnitSettings(systemBoardId).FullUnitName).TrimStart('\\'));
             // SaveRtdb reports its own save errors and returns, so the apply request below is sent
             // even when the file was not written.
             SaveRtdb(fileName);

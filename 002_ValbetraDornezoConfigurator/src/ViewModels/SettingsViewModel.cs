@@ -17,6 +17,7 @@ using System.Windows;
 using Unity;
 using Valbetra.Dornezo.Configurator.Models;
 using System.Windows.Resources;
+using GalaSoft.MvvmLight.Command;
 
 namespace Valbetra.Dornezo.Configurator.ViewModels
 {
@@ -42,6 +43,71 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         private bool _isEnaHeaterOutsideUnity;
         private bool _isHeaterInsideUnity;
         private bool _isHeaterOutsideUnity;
+        #endregion
+
+        #region Construct
+        public SettingsViewModel(IBoardInfoViewModal bivm)
+            : base(CitizenId.TabSettings)
+        {
+            boardInfoViewModal = bivm;
+            systemSettings = InstanceManager.Container.Resolve<ISystemSettings>();
+            rtdb = InstanceManager.Container.Resolve<RealTimeDataBase>();
+            rtdbConfig = InstanceManager.Container.Resolve<RtdbConstStorage>();
+            importExportFunction = new ImportExportFunctionCitizen(this);
+
+            NetworkSettingsViewModel = boardInfoViewModal.NetworkSettingsViewModel;
+            WeekProgramEditorViewModel = InstanceManager.Container.Resolve<WeekProgramEditorViewModel>();
+            House = new HouseSettingsViewModel();
+            Bypass = new BypassSettingsViewModel();
+            AutoSetpoint = new AutoSetpointSettingsViewModel();
+            NightMode = new NightModeViewModal();
+            ExternalOverride = new ExternalOverrideSettingsViewModel();
+            Afterheat = new AfterheatSettingsViewModel();
+            FireDumper = new FireDumperViewModel();
+            ComfortTemperature = new ComfortTemperatureViewModel();
+            Defrost = new DefrostSettingsViewModel();
+
+            // The first list also holds the fire damper and comfort temperature pages, which the
+            // firmware check removes for old boards; UpdateList rebuilds it without them.
+            settingParts = new ObservableCollection<SettingPartViewModel>
+            {
+                new SettingPartViewModel(CitizenId.SettingDateTime, ResetSettingsAvailable.Allowed),
+                House,
+                new SettingPartViewModel(CitizenId.SettingFilter, ResetSettingsAvailable.Allowed),
+                new SettingPartViewModel(CitizenId.SettingUnitSettings, ResetSettingsAvailable.Allowed),
+                new SettingPartViewModel(CitizenId.SettingWeekProg11, ResetSettingsAvailable.Allowed),
+                new SettingPartViewModel(CitizenId.SettingUnitType, ResetSettingsAvailable.Allowed),
+                new SettingPartViewModel(CitizenId.SettingTcpIp, ResetSettingsAvailable.Allowed),
+                Bypass,
+                AutoSetpoint,
+                NightMode,
+                ExternalOverride,
+                Afterheat,
+                FireDumper,
+                ComfortTemperature,
+                new SettingPartViewModel(CitizenId.SettingFanSteps, ResetSettingsAvailable.Allowed),
+                Defrost
+            };
+            if (!systemSettings.CustomerSettings.IsBypassInclude)
+            {
+                settingParts.Remove(Bypass);
+            }
+            currentSettingPart = settingParts[0];
+
+            SaveSettingsCommand = new RelayCommand(OnSave, CanSave);
+            LoadSettingsCommand = new RelayCommand(OnLoad, CanLoad);
+            ResetSettingsCommand = new RelayCommand(OnReset, CanReset);
+            ExportSettingsCommand = new RelayCommand(OnExport);
+            ImportSettingsCommand = new RelayCommand(OnImport);
+
+            // Changes are possible while a session with the board runs. The fire damper page is
+            // no observer of its own, so its informed objects are handed on here.
+            var sessionStarted = new InformedObject(ApplicationEventTypes.SessionStarted);
+            sessionStarted.Informed += OnLoadStarted;
+            var sessionStopped = new InformedObject(ApplicationEventTypes.SessionStopped);
+            sessionStopped.Informed += OnLoadFinished;
+            InformedObjects = new IInformedObject[] { sessionStarted, sessionStopped }.Concat(FireDumper.InformedObjects).ToArray();
+        }
         #endregion
 
         public bool Is04Hours
@@ -676,7 +742,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                     OnSaveWp11();
                     break;
                 case CitizenId.SettingFilter:
-                    dataToSave = this.boardInfoViewModal.GetRtdbData().Where(p => p.Name == ParameterNames.FilterTimer);
+                    dataToSave = this.boardInfoViewModal.GetRtdbData().Where(p => p.Name == ParameterNames.BoardFilterDefaultTime);
                     break;
                 case CitizenId.SettingDateTime:
                     dataToSave = this.boardInfoViewModal.GetRtdbData().Where(p => p.Name == ParameterNames.DaylightSaving);

@@ -292,7 +292,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                             {
                                 foreach (Match match in matches)
                                 {
-                                    ch1 = match.Value.Substring(17);
+                                    ch1 = match.Value.Substring(26);
                                     string[] ch = ch1.Split('.');
                                     uint verMinor = uint.Parse(ch[1]);
                                     // The major part is read as hex with two hex zeros appended,

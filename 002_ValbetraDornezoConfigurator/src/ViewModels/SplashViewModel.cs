@@ -18,6 +18,7 @@ using System.Windows.Media;
 using Valbetra.Dornezo.Configurator.Models;
 using Valbetra.Dornezo.Configurator.Policy;
 using Valbetra.Dornezo.Configurator.Properties;
+using Valbetra.Dornezo.Configurator.Utils;
 using Valbetra.Dornezo.Configurator.View;
 using Valbetra.Dornezo.Core;
 using Valbetra.Dornezo.Rtdb;
@@ -780,7 +781,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                             {
                                 foreach (var version in versions)
                                 {
-                                    result = new Version(version.ToString().Substring(17));
+                                    result = new Version(version.ToString().Substring(26));
                                 }
                             }
                         }

@@ -23,8 +23,8 @@ namespace Valbetra.Dornezo.Configurator.View.Controls {
             // clears every flag first.
             SivEnter.ViewModel.Message = ResourcesUniq.ManualCalib_Step_EnterInstallerCaption;
             SivEnter.ViewModel.IsDone = true;
-            SivAb.ViewModel.Message = Resources.ManualCalib_Step_AB;
-            SivCountDown.ViewModel.Message = Resources.ManualCalib_Step_MaxRPM;
+            SivAb.ViewModel.Message = Properties.Resources.ManualCalib_Step_AB;
+            SivCountDown.ViewModel.Message = Properties.Resources.ManualCalib_Step_MaxRPM;
             SivConManEx.ViewModel.Message = ResourcesUniq.ManualCalib_Step_ConnectManometerCaption;
             SivConManEx.ViewModel.IsCurrent = true;
             SivEnDesEx.ViewModel.Message = ResourcesUniq.ManualCalib_Step_EnterExhaustFlowCaption;
@@ -96,7 +96,7 @@ namespace Valbetra.Dornezo.Configurator.View.Controls {
             switch (step) {
                 case ManualCalibSteps.Enter: {
                     SivEnter.ViewModel.IsCurrent = true;
-                    NextButton.Content = new System.Windows.Controls.TextBlock { Text = Resources.ManualCalib_EnterButtonCaption };
+                    NextButton.Content = new System.Windows.Controls.TextBlock { Text = Properties.Resources.ManualCalib_EnterButtonCaption };
                     BrdButton.BorderThickness = new Thickness(1);
                     BrdButton.Margin = new Thickness(-5);
                     break;
@@ -104,7 +104,7 @@ namespace Valbetra.Dornezo.Configurator.View.Controls {
                 case ManualCalibSteps.AB: {
                     SivEnter.ViewModel.IsDone = true;
                     SivAb.ViewModel.IsCurrent = true;
-                    NextButton.Content = new System.Windows.Controls.TextBlock { Text = Resources.ManualCalib_NextButtonCaption };
+                    NextButton.Content = new System.Windows.Controls.TextBlock { Text = Properties.Resources.ManualCalib_NextButtonCaption };
                     break;
                 }
 
@@ -112,7 +112,7 @@ namespace Valbetra.Dornezo.Configurator.View.Controls {
                     SivAb.ViewModel.IsDone = true;
                     SivCountDown.ViewModel.IsCurrent = true;
                     // Shows 15 right away because the first tick comes only after 1000 ms.
-                    SivCountDown.ViewModel.Message = String.Format(Resources.ManualCalib_Step_MaxRPM_Timer,15);
+                    SivCountDown.ViewModel.Message = String.Format(Properties.Resources.ManualCalib_Step_MaxRPM_Timer,15);
                     CountDown = 15;
                     timer.Start();
                     // The Next button and speed changes stay locked for the whole countdown. Only
@@ -198,7 +198,7 @@ namespace Valbetra.Dornezo.Configurator.View.Controls {
                     SivEnDesSp.ViewModel.IsDone = true;
                     SivAdjSp.ViewModel.IsDone = true;
                     SivExit.ViewModel.IsCurrent = true;
-                    NextButton.Content = new System.Windows.Controls.TextBlock { Text = Resources.ManualCalib_ExitButtonCaption };
+                    NextButton.Content = new System.Windows.Controls.TextBlock { Text = Properties.Resources.ManualCalib_ExitButtonCaption };
                     BrdButton.BorderThickness = new Thickness(5);
                     BrdButton.Margin = new Thickness(-5);
                     break;
@@ -214,7 +214,7 @@ namespace Valbetra.Dornezo.Configurator.View.Controls {
                     SivEnDesSp.ViewModel.IsDone = true;
                     SivAdjSp.ViewModel.IsDone = true;
                     SivExit.ViewModel.IsDone = true;
-                    NextButton.Content = new System.Windows.Controls.TextBlock { Text = Resources.ManualCalib_RepeatButtonCaption };
+                    NextButton.Content = new System.Windows.Controls.TextBlock { Text = Properties.Resources.ManualCalib_RepeatButtonCaption };
                     break;
                 }
                 default:
@@ -229,10 +229,10 @@ namespace Valbetra.Dornezo.Configurator.View.Controls {
         void TimerTick(object sender, EventArgs e) {
             // The decrement happens before formatting, so the first tick shows 14. Zero is reached
             // after 15 ticks, about 15 s.
-            SivCountDown.ViewModel.Message = String.Format(Resources.ManualCalib_Step_MaxRPM_Timer, --CountDown);
+            SivCountDown.ViewModel.Message = String.Format(Properties.Resources.ManualCalib_Step_MaxRPM_Timer, --CountDown);
             if (CountDown == 0) {
                 // The text at zero is replaced by the plain caption, so "0" is never seen.
-                SivCountDown.ViewModel.Message = Resources.ManualCalib_Step_MaxRPM;
+                SivCountDown.ViewModel.Message = Properties.Resources.ManualCalib_Step_MaxRPM;
                 // Ask for the next step before restoring speed control and stopping the timer.
                 ViewModel.SetStepConMenEx();
                 ViewModel.SetSpeedEnabled(true);
@@ -260,10 +260,10 @@ namespace Valbetra.Dornezo.Configurator.View.Controls {
                 SivConManSp.ViewModel.Message= ResourcesUniq.ManualCalib_Step_ConnectManometerCaption2;
                 SivAdjSp.ViewModel.Message= ResourcesUniq.ManualCalib_Step_AdjustSupplyFanSpeedCaption;
             } else {
-                SivConManEx.ViewModel.Message= Resources.ManualCalib_Step_MeasureTheAirFlow;
-                SivAdjEx.ViewModel.Message = Resources.ManualCalib_Step_AdjustExhaustFanSpeed;
-                SivConManSp.ViewModel.Message= Resources.ManualCalib_Step_MeasureTheAirFlow2;
-                SivAdjSp.ViewModel.Message= Resources.ManualCalib_Step_AdjustSupplyFanSpeed;
+                SivConManEx.ViewModel.Message= Properties.Resources.ManualCalib_Step_MeasureTheAirFlow;
+                SivAdjEx.ViewModel.Message = Properties.Resources.ManualCalib_Step_AdjustExhaustFanSpeed;
+                SivConManSp.ViewModel.Message= Properties.Resources.ManualCalib_Step_MeasureTheAirFlow2;
+                SivAdjSp.ViewModel.Message= Properties.Resources.ManualCalib_Step_AdjustSupplyFanSpeed;
             }
             
             

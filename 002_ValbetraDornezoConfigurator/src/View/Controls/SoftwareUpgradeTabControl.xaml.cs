@@ -44,17 +44,17 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
             updaterworker.DoWork += MainworkerDoWork;
             restartapp = new Messages(null);
 
-            FwEnter.ViewModel.Message = Resources.FirmwareUpdate_Step_Enter;
-            FwTimerSaveRtdb.ViewModel.Message = Resources.FirmwareUpdate_Step_SaveRTDB;
+            FwEnter.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_Enter;
+            FwTimerSaveRtdb.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_SaveRTDB;
             FwRestartToUsb.ViewModel.Message = ResourcesUniq.FirmwareUpdate_Step_RestartToUsb;
-            FwTimerClean.ViewModel.Message = Resources.FirmwareUpdate_Step_Clean;
-            FwTimerCopy.ViewModel.Message = Resources.FirmwareUpdate_Step_Copy;
-            FwDisconnectUsb.ViewModel.Message = Resources.FirmwareUpdate_Step_DisconnectUSB;
+            FwTimerClean.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_Clean;
+            FwTimerCopy.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_Copy;
+            FwDisconnectUsb.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_DisconnectUSB;
             FwPowerUnitOff.ViewModel.Message = ResourcesUniq.FirmwareUpdate_Step_PowerUnitOff;
-            FwTimerWaitUpdate.ViewModel.Message = Resources.FirmwareUpdate_Step_Update;
-            FwConnectUsb.ViewModel.Message = Resources.FirmwareUpdate_Step_ConnectUSB;
-            FwTimerLoadRtdb.ViewModel.Message = Resources.FirmwareUpdate_Step_LoadRTDB;
-            FwFinish.ViewModel.Message = Resources.FirmwareUpdate_Step_Finish;
+            FwTimerWaitUpdate.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_Update;
+            FwConnectUsb.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_ConnectUSB;
+            FwTimerLoadRtdb.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_LoadRTDB;
+            FwFinish.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_Finish;
             
 
             // One tick per second is the unit for every CountDown value set in SetStepView.
@@ -89,15 +89,15 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
                 DriveInfo repl;
                 while (true)
                 {
-                    suvm.AddRecord(Resources.UpdateFW_Step_GoTOFlas);
+                    suvm.AddRecord(Properties.Resources.UpdateFW_Step_GoTOFlas);
                     this.Dispatcher.Invoke(DispatcherPriority.Render, new Action(() => SetStepView(FirmwareUpdateSteps.Restart)));
                     repl = WaitDrive();
                     
                     if (repl != null)
                     {
                         suvm.PathToDisk = repl.Name;
-                        suvm.AddRecord(string.Format(Resources.UpdateFW_Step_DriveFound, repl.Name));
-                        this.Dispatcher.Invoke(DispatcherPriority.Render, new Action(() => { FwRestartToUsb.ViewModel.Message = Resources.FirmwareUpdate_Step_RestartedToUsb; }));
+                        suvm.AddRecord(string.Format(Properties.Resources.UpdateFW_Step_DriveFound, repl.Name));
+                        this.Dispatcher.Invoke(DispatcherPriority.Render, new Action(() => { FwRestartToUsb.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_RestartedToUsb; }));
                         // Stopping the timer here ends the Restart animation, because its
                         // 6000-tick countdown would not reach zero on its own.
                         timer.Stop();
@@ -129,12 +129,12 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
                         repl = null;
                         repl = WaitDriveOff();
 
-                        this.Dispatcher.Invoke(DispatcherPriority.Render, new Action(() => { FwDisconnectUsb.ViewModel.Message = Resources.FirmwareUpdate_Step_DisconnectedUSB; }));
+                        this.Dispatcher.Invoke(DispatcherPriority.Render, new Action(() => { FwDisconnectUsb.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_DisconnectedUSB; }));
                         this.Dispatcher.Invoke(DispatcherPriority.Render, new Action(() => SetStepView(FirmwareUpdateSteps.PowerOff)));
                         // This blocks the worker thread until the user confirms; the topmost owner
                         // form keeps the box above the configurator. The 2-tick PowerOff countdown
                         // runs meanwhile, so the wait below usually passes at once.
-                        System.Windows.Forms.MessageBox.Show(new Form {TopMost = true}, ResourcesUniq.FirmwareUpdate_Message_AfterPowerOn, Resources.FirmwareUpdate_Message_Title_AfterPowerOn, MessageBoxButtons.OK);
+                        System.Windows.Forms.MessageBox.Show(new Form {TopMost = true}, ResourcesUniq.FirmwareUpdate_Message_AfterPowerOn, Properties.Resources.FirmwareUpdate_Message_Title_AfterPowerOn, MessageBoxButtons.OK);
                         while (WaitNextStep)
                             Thread.Sleep(500);
                         // WaitDriveOff returns null once no matching drive is present. When
@@ -149,7 +149,7 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
                 // Updating countdown, so the following wait rarely blocks.
                 for (int i = 60; i >= 0; i--)
                 {
-                    suvm.AddRecord(string.Format(Resources.UpdateFW_Step_Wait, i));
+                    suvm.AddRecord(string.Format(Properties.Resources.UpdateFW_Step_Wait, i));
                     Thread.Sleep(1000);
                 }
                 while (WaitNextStep)
@@ -282,8 +282,8 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
             }
             else
             {
-                FwFinish.ViewModel.Message = Resources.UpdatedUnsuccessfully;
-                MessageBox.Show(Resources.UpdateFW_UpdateError, ResourcesUniq.UpdateFW_Title);
+                FwFinish.ViewModel.Message = Properties.Resources.UpdatedUnsuccessfully;
+                MessageBox.Show(Properties.Resources.UpdateFW_UpdateError, ResourcesUniq.UpdateFW_Title);
             }
             suvm.AddRecord("");
             suvm.UintFirmwareVersion = 0;
@@ -468,7 +468,7 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
             {
                 case FirmwareUpdateSteps.SaveRtdb:
                     // The pre-decrement means a 5-tick countdown shows 4, 3, 2, 1, 0.
-                    FwTimerSaveRtdb.ViewModel.Message = string.Format(Resources.FirmwareUpdate_Step_SavingRTDB, --CountDown);
+                    FwTimerSaveRtdb.ViewModel.Message = string.Format(Properties.Resources.FirmwareUpdate_Step_SavingRTDB, --CountDown);
                     break;
                 case FirmwareUpdateSteps.Restart:
                     // An odd remaining count shows two dots and an even one shows one, so the text
@@ -476,22 +476,22 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
                     FwRestartToUsb.ViewModel.Message = ResourcesUniq.FirmwareUpdate_Step_RestartingToUsb + (((--CountDown) % 2 == 0) ? "." : "..");
                     break;
                 case FirmwareUpdateSteps.Clean:
-                    FwTimerClean.ViewModel.Message = string.Format(Resources.FirmwareUpdate_Step_Cleaning, --CountDown);
+                    FwTimerClean.ViewModel.Message = string.Format(Properties.Resources.FirmwareUpdate_Step_Cleaning, --CountDown);
                     break;
                 case FirmwareUpdateSteps.Copy:
-                    FwTimerCopy.ViewModel.Message = string.Format(Resources.FirmwareUpdate_Step_Copying, --CountDown);
+                    FwTimerCopy.ViewModel.Message = string.Format(Properties.Resources.FirmwareUpdate_Step_Copying, --CountDown);
                     break;
                 case FirmwareUpdateSteps.Updating:
-                    FwTimerWaitUpdate.ViewModel.Message = string.Format(Resources.FirmwareUpdate_Step_Updating, --CountDown);
+                    FwTimerWaitUpdate.ViewModel.Message = string.Format(Properties.Resources.FirmwareUpdate_Step_Updating, --CountDown);
                     break;
                 case FirmwareUpdateSteps.LoadRtdb:
-                    FwTimerLoadRtdb.ViewModel.Message = string.Format(Resources.FirmwareUpdate_Step_LoadingRTDB, --CountDown);
+                    FwTimerLoadRtdb.ViewModel.Message = string.Format(Properties.Resources.FirmwareUpdate_Step_LoadingRTDB, --CountDown);
                     break;
                 case FirmwareUpdateSteps.DisconnectUSB:
-                    FwDisconnectUsb.ViewModel.Message = Resources.FirmwareUpdate_Step_DisconnectingUSB + (((--CountDown) % 2 == 0) ? "." : "..");
+                    FwDisconnectUsb.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_DisconnectingUSB + (((--CountDown) % 2 == 0) ? "." : "..");
                     break;
                 case FirmwareUpdateSteps.ConnectUSB:
-                    FwConnectUsb.ViewModel.Message = Resources.FirmwareUpdate_Step_ConnectingUSB + (((--CountDown) % 2 == 0) ? "." : "..");
+                    FwConnectUsb.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_ConnectingUSB + (((--CountDown) % 2 == 0) ? "." : "..");
                     break;
                 default:
                     // PowerOff, Enter and Finish only count down and keep their current message.
@@ -508,28 +508,28 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
                 switch (step)
                 {
                     case FirmwareUpdateSteps.SaveRtdb:
-                        FwTimerSaveRtdb.ViewModel.Message = Resources.FirmwareUpdate_Step_SavedRTDB;
+                        FwTimerSaveRtdb.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_SavedRTDB;
                         break;
                     case FirmwareUpdateSteps.Restart:
-                        FwRestartToUsb.ViewModel.Message = Resources.FirmwareUpdate_Step_RestartedToUsb;
+                        FwRestartToUsb.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_RestartedToUsb;
                         break;
                     case FirmwareUpdateSteps.Clean:
-                        FwTimerClean.ViewModel.Message = Resources.FirmwareUpdate_Step_Cleaned;
+                        FwTimerClean.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_Cleaned;
                         break;
                     case FirmwareUpdateSteps.Copy:
-                        FwTimerCopy.ViewModel.Message = Resources.FirmwareUpdate_Step_Copied;
+                        FwTimerCopy.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_Copied;
                         break;
                     case FirmwareUpdateSteps.DisconnectUSB:
-                        FwDisconnectUsb.ViewModel.Message = Resources.FirmwareUpdate_Step_DisconnectedUSB;
+                        FwDisconnectUsb.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_DisconnectedUSB;
                         break;
                     case FirmwareUpdateSteps.Updating:
-                        FwTimerWaitUpdate.ViewModel.Message = Resources.FirmwareUpdate_Step_Updated;
+                        FwTimerWaitUpdate.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_Updated;
                         break;
                     case FirmwareUpdateSteps.ConnectUSB:
-                        FwConnectUsb.ViewModel.Message = Resources.FirmwareUpdate_Step_ConnectedUSB;
+                        FwConnectUsb.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_ConnectedUSB;
                         break;
                     case FirmwareUpdateSteps.LoadRtdb:
-                        FwTimerLoadRtdb.ViewModel.Message = Resources.FirmwareUpdate_Step_LoadedRTDB;
+                        FwTimerLoadRtdb.ViewModel.Message = Properties.Resources.FirmwareUpdate_Step_LoadedRTDB;
                         break;
                 }
                 WaitNextStep = false;
@@ -568,15 +568,15 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
                     {
                         // The drive is returned 3 s after it is first seen.
                         Thread.Sleep(3000);
-                        suvm.AddRecord(string.Format(Resources.UpdateFW_Step_DriveFound,""));
+                        suvm.AddRecord(string.Format(Properties.Resources.UpdateFW_Step_DriveFound,""));
                         break;
                     }
                     Thread.Sleep(1000);
-                    suvm.AddRecord(Resources.UpdateFW_Step_DriveWaiting);
+                    suvm.AddRecord(Properties.Resources.UpdateFW_Step_DriveWaiting);
 
                     if ((stopWatch.ElapsedMilliseconds >= Timeout) && (bNeedTimeOut))
                     {
-                        suvm.AddRecord(Resources.UpdateFW_Step_DriveError);
+                        suvm.AddRecord(Properties.Resources.UpdateFW_Step_DriveError);
                         break;
                     }
                 } while (drive == null);
