@@ -365,7 +365,7 @@ namespace Valbetra.Dornezo.Rtdb
         SystemID = 299,
         SystemId = SystemID,
         prmSystemId = SystemID,
-        SystemInfo = 300,
+        SystemInfo = SystemID,
         T1_CurrentTemper_VAL = 301,
         T2_CurrentTemper_VAL = 302,
         T3_CurrentTemper_VAL = 303,

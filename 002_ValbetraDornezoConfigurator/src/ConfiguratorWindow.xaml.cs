@@ -11,6 +11,9 @@ namespace Valbetra.Dornezo.Configurator
         public ConfiguratorWindow()
         {
             InitializeComponent();
+            // ConfiguratorViewModel builds a second, never shown window for its dispatcher; that
+            // window would keep the application running after this one closes.
+            Closed += (sender, args) => Application.Current.Shutdown();
         }
 
         public void SetViewModel(IConfiguratorViewModel vm)

@@ -6,7 +6,7 @@ using System.Windows.Input;
 using Valbetra.Dornezo.Configurator.Policy;
 using Valbetra.Dornezo.Core;
 using Valbetra.Dornezo.Rtdb.Logs;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Unity;
 using System.Windows.Threading;
 

@@ -2,7 +2,7 @@ using Valbetra.Dornezo.Configurator.Models;
 using Valbetra.Dornezo.Rtdb;
 using Valbetra.Dornezo.Rtdb.Logs;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -7,7 +7,7 @@ using Valbetra.Dornezo.Core.Containers;
 using Valbetra.Dornezo.Rtdb;
 using Valbetra.Dornezo.Rtdb.Models;
 using Ektos.Communication.Core;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Unity;
 using System;
 using System.Collections.Generic;

@@ -12,7 +12,7 @@ using Valbetra.Dornezo.Core;
 using Valbetra.Dornezo.Core.Exceptions;
 using Valbetra.Dornezo.Rtdb;
 using Valbetra.Dornezo.Rtdb.Models;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Unity;
 using Microsoft.Win32;
 using NLog;

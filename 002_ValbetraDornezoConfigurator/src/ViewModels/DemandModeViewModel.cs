@@ -7,7 +7,7 @@ using Valbetra.Dornezo.Configurator.Utils;
 using Valbetra.Dornezo.Core;
 using Valbetra.Dornezo.Rtdb;
 using Valbetra.Dornezo.Rtdb.Models;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Unity;
 
 namespace Valbetra.Dornezo.Configurator.ViewModels

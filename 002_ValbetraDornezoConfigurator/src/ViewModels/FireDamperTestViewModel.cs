@@ -6,7 +6,7 @@ using Valbetra.Dornezo.Configurator.Properties;
 using Valbetra.Dornezo.Core;
 using Valbetra.Dornezo.Rtdb;
 using Valbetra.Dornezo.Rtdb.Models;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Unity;
 
 namespace Valbetra.Dornezo.Configurator.ViewModels

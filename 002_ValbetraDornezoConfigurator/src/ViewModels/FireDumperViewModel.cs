@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Input;
 using Valbetra.Dornezo.Configurator.Models;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Unity;
 using Valbetra.Dornezo.Core;
 using Valbetra.Dornezo.Rtdb;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using Valbetra.Dornezo.Configurator.Policy;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 
 namespace Valbetra.Dornezo.Configurator.ViewModels
 {

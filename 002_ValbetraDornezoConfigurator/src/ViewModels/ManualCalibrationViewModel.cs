@@ -3,7 +3,7 @@ using Valbetra.Dornezo.Configurator.Policy;
 using Valbetra.Dornezo.Configurator.Properties;
 using Valbetra.Dornezo.Core;
 using Valbetra.Dornezo.Rtdb;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Unity;
 using System;
 using System.Collections.Generic;

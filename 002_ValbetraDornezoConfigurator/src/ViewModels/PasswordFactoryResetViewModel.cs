@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using Valbetra.Dornezo.Configurator.Policy;
 using Valbetra.Dornezo.Configurator.Properties;
 
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 
 namespace Valbetra.Dornezo.Configurator.ViewModels
 {

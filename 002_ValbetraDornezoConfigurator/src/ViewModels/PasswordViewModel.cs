@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using Valbetra.Dornezo.Configurator.Policy;
 using Valbetra.Dornezo.Configurator.Properties;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using ResourcesCore = Valbetra.Dornezo.Configurator.Properties.Resources;
 
 namespace Valbetra.Dornezo.Configurator.ViewModels

@@ -15,7 +15,7 @@ using Valbetra.Dornezo.Core;
 using Valbetra.Dornezo.Rtdb;
 using Valbetra.Dornezo.Rtdb.Logs;
 using Valbetra.Dornezo.Rtdb.Models;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Unity;
 using Microsoft.Win32;
 // ReSharper disable UnusedMember.Local

@@ -17,7 +17,7 @@ using System.Windows;
 using Unity;
 using Valbetra.Dornezo.Configurator.Models;
 using System.Windows.Resources;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 
 namespace Valbetra.Dornezo.Configurator.ViewModels
 {

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Input;
 using Valbetra.Dornezo.Configurator.Models;
 using Valbetra.Dornezo.Configurator.Properties;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 
 namespace Valbetra.Dornezo.Configurator.ViewModels
 {

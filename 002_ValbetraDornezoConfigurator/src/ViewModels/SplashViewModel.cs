@@ -22,7 +22,7 @@ using Valbetra.Dornezo.Configurator.Utils;
 using Valbetra.Dornezo.Configurator.View;
 using Valbetra.Dornezo.Core;
 using Valbetra.Dornezo.Rtdb;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Unity;
 
 namespace Valbetra.Dornezo.Configurator.ViewModels
