@@ -345,6 +345,9 @@ namespace Valbetra.Dornezo.Configurator
             _confVm.TestsViewModel.FireDamper.SetTestType += prd => _boardCmn.ParamsWrite(prd);
             _confVm.PlotViewModel.WatchChanged += OnPlotWatchChanged;
             _confVm.PlotViewModel.SaveRequest += prd => _boardCmn.ParamsWrite(prd);
+            _confVm.PlotViewModel.LoadRequest += pns => _boardCmn.ParamsOnceRead(pns);
+            _confVm.PlotViewModel.RestoreToDefaults += prd => _boardCmn.ParamsWrite(prd);
+            _confVm.DemandModeViewModel.WriteParameters += prd => _boardCmn.ParamsWrite(prd);
 
             _dataManager.SystemID.Changed += () =>
             {
@@ -430,6 +433,8 @@ namespace Valbetra.Dornezo.Configurator
             _boardCmn.ParamsOnceRead((ParameterNames[])Enum.GetValues(typeof(ParameterNames)));
             RequestLoadWeekProgram();
             _boardCmn.DoWork();
+            // The session with the board (or the demo) is open from here on.
+            InstanceManager.Container.Resolve<INotifier>().Notify(ApplicationEventTypes.SessionStarted, new InformedEventArgs());
         }
 
         private void AlarmLogViewModelLoadRequestCommand(LoadRequestCommandEventArgs args)

@@ -78,6 +78,7 @@ namespace Valbetra.Dornezo.Configurator
             container.RegisterType<IManualCalibrationViewModel, ManualCalibrationViewModel>(new ContainerControlledLifetimeManager());
             container.RegisterType<ISettingsViewModel, SettingsViewModel>(new ContainerControlledLifetimeManager());
             container.RegisterType<ITestViewModel, TestViewModel>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IDemandModeViewModel, DemandModeViewModel>(new ContainerControlledLifetimeManager());
             container.RegisterType<IAlarmsBarViewModel, AlarmsBarViewModel>(new ContainerControlledLifetimeManager());
             container.RegisterType<IDeviceRunner, DeviceRunner>(new ContainerControlledLifetimeManager());
             // A concrete class registered as a singleton, so resolving GeneralController always

@@ -115,36 +115,51 @@ using Xunit;
     }
 
     [Fact]
-    public void AlarmLogIsReadThroughTheLogReaderAndParsed()
+    public void AlarmAndCalibrationLogsAreReadThroughTheLogReaderAndParsed()
     {
-      // The alarm log lies at byte 0x3EE00 of the log area: file 13, register 8780 on. Two
-      // entries: index 2, count 2, then 5 bytes each (time stamp, id in the low bits, state bit 4).
+      // Both logs lie in file 13 of the log area: the calibration log from register 8524 (a count
+      // byte, then 9-byte entries), the alarm log from register 8780 (index and count, then
+      // 5-byte entries: time stamp, id in the low bits, state in bit 4).
       var time = new DateTime(2024, 3, 1, 12, 0, 0);
-      var bytes = new byte[8 + 10];
-      BitConverter.GetBytes(2).CopyTo(bytes, 0);
-      BitConverter.GetBytes(2).CopyTo(bytes, 4);
-      BitConverter.GetBytes((int)Valbetra.Dornezo.DateTimeConverter.ConvertToUnixTimestamp(time)).CopyTo(bytes, 8);
-      bytes[12] = 0x13;
-      BitConverter.GetBytes((int)Valbetra.Dornezo.DateTimeConverter.ConvertToUnixTimestamp(time.AddHours(1))).CopyTo(bytes, 13);
-      bytes[17] = 0x03;
+      var stamp = (int)Valbetra.Dornezo.DateTimeConverter.ConvertToUnixTimestamp(time);
+      var alarms = new byte[18];
+      BitConverter.GetBytes(2).CopyTo(alarms, 0);
+      BitConverter.GetBytes(2).CopyTo(alarms, 4);
+      BitConverter.GetBytes(stamp).CopyTo(alarms, 8);
+      alarms[12] = 0x13;
+      BitConverter.GetBytes(stamp + 3600).CopyTo(alarms, 13);
+      alarms[17] = 0x03;
+      var calibration = new byte[10];
+      calibration[0] = 1;
+      BitConverter.GetBytes(stamp).CopyTo(calibration, 1);
+      BitConverter.GetBytes((ushort)1450).CopyTo(calibration, 5);
+      BitConverter.GetBytes((ushort)1320).CopyTo(calibration, 7);
+      calibration[9] = 1;
       var file = new ushort[9999];
-      for (int i = 0; i < bytes.Length; i += 2)
-      {
-        file[8780 + i / 2] = BitConverter.ToUInt16(bytes, i);
-      }
+      Buffer.BlockCopy(alarms, 0, file, 8780 * 2, alarms.Length);
+      Buffer.BlockCopy(calibration, 0, file, 8524 * 2, calibration.Length);
       _board.LoadFile(13, file);
-      IAlarmStorage storage = null;
-      _communicator.AlarmLogReaded += (s, e) => storage = e.Storage;
+      IAlarmStorage alarmStorage = null;
+      ICalibrationStorage calibrationStorage = null;
+      _communicator.AlarmLogReaded += (s, e) => alarmStorage = e.Storage;
+      _communicator.CalibrationLogReaded += (s, e) => calibrationStorage = e.Storage;
 
       Assert.Equal(LogReadRequestResult.Accepted, _communicator.LoadLog(LogKind.Alarm));
-      Assert.Equal(LogReadRequestResult.Rejected, _communicator.LoadLog(LogKind.History));
+      Assert.Equal(LogReadRequestResult.Rejected, _communicator.LoadLog(LogKind.Calibration));
       _communicator.DoWork();
+      WaitFor(() => alarmStorage != null);
+      var accepted = false;
+      WaitFor(() => accepted = accepted || _communicator.LoadLog(LogKind.Calibration) == LogReadRequestResult.Accepted);
+      WaitFor(() => calibrationStorage != null);
 
-      WaitFor(() => storage != null);
-      var entries = storage.Entries.ToArray();
+      var entries = alarmStorage.Entries.ToArray();
       Assert.Equal(new[] { (AlarmId)3, (AlarmId)3 }, entries.Select(e => e.Id).ToArray());
       Assert.Equal(new[] { true, false }, entries.Select(e => e.Acknowledge).ToArray());
       Assert.Equal(time, entries[0].TimeStamp);
+      var calibrationEntry = calibrationStorage.Entries.Single();
+      Assert.Equal(time, calibrationEntry.TimeStamp);
+      Assert.Equal(1450, calibrationEntry.InletSpeed);
+      Assert.Equal(1320, calibrationEntry.ExhaustSpeed);
     }
   }
 }

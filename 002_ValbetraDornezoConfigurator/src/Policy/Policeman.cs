@@ -89,6 +89,8 @@ namespace Valbetra.Dornezo.Configurator.Policy {
                 new Rule(CitizenId.SettingPlot, Roles.User),
                 new Rule(CitizenId.SettingComfortTemperature, Roles.Admin),
 
+                new Rule(CitizenId.TabDemand, Roles.Admin),
+                new Rule(CitizenId.TabDemand, Roles.Installer),
                 new Rule(CitizenId.TabTests, Roles.Admin),
                 new Rule(CitizenId.TabTests, Roles.Installer),
                 new Rule(CitizenId.TestBypass, Roles.Admin),

@@ -51,6 +51,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             GeneralInformationViewModel= InstanceManager.Container.Resolve<IGeneralInformationViewModel>(); 
             SettingsViewModel = InstanceManager.Container.Resolve<ISettingsViewModel>();
             TestsViewModel = InstanceManager.Container.Resolve<ITestViewModel>();
+            DemandModeViewModel = InstanceManager.Container.Resolve<IDemandModeViewModel>();
             AlarmsBarViewModel= InstanceManager.Container.Resolve<IAlarmsBarViewModel>();
             
             
@@ -149,6 +150,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         public ISettingsViewModel SettingsViewModel { get; }
 
         public ITestViewModel TestsViewModel { get; }
+
+        public IDemandModeViewModel DemandModeViewModel { get; }
 
         public IAlarmsBarViewModel AlarmsBarViewModel { get; }
 

@@ -27,5 +27,6 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         ISettingsViewModel SettingsViewModel { get; }
         ISoftwareUpgradeViewModel SoftwareUpgradeViewModel { get; }
         ITestViewModel TestsViewModel { get; }
+        IDemandModeViewModel DemandModeViewModel { get; }
     }
 }

@@ -42,6 +42,10 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 
         event Action WatchChanged;
 
+        event Action<IEnumerable<Rtdb.ParameterNames>> LoadRequest;
+
+        event Action<IEnumerable<ParameterRawData>> RestoreToDefaults;
+
         #endregion
 
     }
