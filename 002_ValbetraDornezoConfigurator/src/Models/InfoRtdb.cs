@@ -15,7 +15,7 @@ namespace Valbetra.Dornezo.Configurator.Models
         public string RTDB_RevsionDate { get; set; }
 
         [DataMember(Name = "RTDB_Units")]
-        public List<string> RTDB_Units { get; set; }
+        public List<string> RTDB_Units { get; set; } = new List<string>();
 
         /// <summary>
         /// The revision date as a date; a text that is no date counts as the oldest date.
