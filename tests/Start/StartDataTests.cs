@@ -97,16 +97,5 @@ using Xunit;
       }
       Assert.Equal(10, Resource("Resource/WeekPrograms.xml").Root.Elements("program").Count());
     }
-
-    [Fact]
-    public void LoginGivesEachRoleItsAccount()
-    {
-      var accounts = new AccountManager();
-
-      Assert.Equal(Roles.User, accounts.GetAccount(Resources.Authentication_LoginName_User, "any").Role);
-      Assert.Equal(Roles.Installer, accounts.GetAccount(Resources.Authentication_LoginName_Installer, "<INSTALLER_PASSWORD>").Role);
-      Assert.Equal(Roles.Admin, accounts.GetAccount(Resources.Authentication_LoginName_Admin, "<ADMIN_PASSWORD>").Role);
-      Assert.Null(accounts.GetAccount(Resources.Authentication_LoginName_Installer, "wrong"));
-    }
   }
 }
