@@ -1,6 +1,8 @@
 namespace Configurator.Tests.Rtdb
 {
 using System.Linq;
+using System.Xml.Linq;
+using Valbetra.Dornezo.Core.Exceptions;
 using Valbetra.Dornezo.Configurator.Models;
 using Valbetra.Dornezo.Configurator.Utils;
 using Valbetra.Dornezo.Rtdb;
@@ -58,6 +60,21 @@ using Xunit;
       Assert.Equal(19.5f, RtdbDataConverter.ToFloat(imported.Data.Single(p => p.Name == ParameterNames.RamIdxT1).Data));
       Assert.Equal(77u, writable.Single(p => p.Name == ParameterNames.FANStep3Setting).Data.RawValue);
       Assert.DoesNotContain(writable, p => p.Name == ParameterNames.RamIdxT1);
+    }
+
+    [Fact]
+    public void ImportKeepsEmptyOrUnknownFieldsOutAndRefusesARowWithoutRaw()
+    {
+      var handler = new XmlRtdbHandler();
+      var rows = XDocument.Parse("<rtdb rtdbId=\"x\"><row parameter=\"FANStep1Setting\" raw=\"\" overMin=\"10\" overMax=\"90\"/><row parameter=\"NoSuchParameter\" raw=\"5\"/></rtdb>");
+
+      var imported = handler.Import(rows);
+
+      Assert.Equal(0, imported.RtdbId);
+      Assert.Equal(0u, imported.Data.Single().Data.RawValue);
+      Assert.Equal("90", imported.Ranges.Single().Max);
+      Assert.Throws<DornezoException>(() => handler.Import(XDocument.Parse("<rtdb><row parameter=\"FANStep1Setting\"/></rtdb>")));
+      Assert.Throws<DornezoException>(() => handler.Import(XDocument.Parse("<table/>")));
     }
   }
 }
