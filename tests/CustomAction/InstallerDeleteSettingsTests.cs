@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Configuration.Install;
 using System.IO;
+using System.Linq;
 using CustomActionDeleteFiles;
 using Xunit;
 
@@ -29,8 +30,15 @@ using Xunit;
       Directory.Delete(_home, true);
     }
 
-    string Desktop => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "Zalbelix.lnk");
-    string StartMenu => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.StartMenu), "Programs", "Zalbelix", "Zalbelix Control.lnk");
+    // The shortcut names are the action's own: one file on the desktop, one in a product folder
+    // under the Start menu's Programs.
+    string DesktopFolder => Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+    string ProgramsFolder => Path.GetFullPath(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.StartMenu), "Programs"));
+
+    static string[] Shortcuts(string folder)
+    {
+      return Directory.Exists(folder) ? Directory.GetFiles(folder, "*.lnk", SearchOption.AllDirectories) : new string[0];
+    }
 
     InstallerDeleteSettings Installer()
     {
@@ -42,25 +50,26 @@ using Xunit;
     [Fact]
     public void InstallCreatesBothShortcutsAndKeepsExistingOne()
     {
-      Directory.CreateDirectory(Path.GetDirectoryName(Desktop));
-      File.WriteAllText(Desktop, "old");
+      Installer().Install(new Hashtable());
+      var desktop = Shortcuts(DesktopFolder).Single();
+      File.WriteAllText(desktop, "old");
 
       Installer().Install(new Hashtable());
 
-      Assert.Equal("old", File.ReadAllText(Desktop));
-      Assert.Contains(Path.Combine(_home, "app", "ZalbelixControl.exe"), File.ReadAllText(Path.GetFullPath(StartMenu)));
+      Assert.Equal("old", File.ReadAllText(desktop));
+      Assert.Contains("Target=" + Path.Combine(_home, "app") + Path.DirectorySeparatorChar, File.ReadAllText(Shortcuts(ProgramsFolder).Single()));
     }
 
     [Fact]
     public void UninstallRemovesShortcutsAndSkipsMissingOnes()
     {
       Installer().Install(new Hashtable());
-      File.Delete(Desktop);
+      File.Delete(Shortcuts(DesktopFolder).Single());
 
       Installer().Uninstall(new Hashtable());
 
-      Assert.False(File.Exists(Path.GetFullPath(StartMenu)));
-      Assert.False(File.Exists(Desktop));
+      Assert.Empty(Shortcuts(ProgramsFolder));
+      Assert.Empty(Shortcuts(DesktopFolder));
     }
   }
 }

@@ -23,12 +23,12 @@ using Xunit;
     [Fact]
     public void ReleaseListIsReadUnderItsJsonNames()
     {
-      var updates = Read<Updates>(@"{""Custommers"":[{""Name"":""Zalbelix"",""Releases"":[{""Status"":""Released"",""PCVersion"":""7"",
+      var updates = Read<Updates>(@"{""Custommers"":[{""Name"":""Customer A"",""Releases"":[{""Status"":""Released"",""PCVersion"":""7"",
         ""Version"":""1.2.3.4"",""PCTool_Url"":""https://host/pc.zip"",""Firmware_Version"":""2.69"",""Firmware_Url"":""https://host/fw.bin"",
         ""RTDB_RevsionDate"":""2024-05-03"",""RTDB_Url"":""https://host/units/"",""RTDB_Units"":[""K350_A"",""K450_B""]}]}]}");
 
       var release = updates.Custommers[0].Releases[0];
-      Assert.Equal("Zalbelix", updates.Custommers[0].Name);
+      Assert.Equal("Customer A", updates.Custommers[0].Name);
       Assert.Equal(new[] { "Released", "7", "1.2.3.4", "https://host/pc.zip", "2.69", "https://host/fw.bin", "2024-05-03", "https://host/units/" },
         new[] { release.Status, release.PCVersion, release.Version, release.PCTool_Url, release.Firmware_Version, release.Firmware_Url, release.RTDB_RevsionDate, release.RTDB_Url });
       Assert.Equal(new[] { "K350_A", "K450_B" }, release.RTDB_Units);
