@@ -13,60 +13,39 @@ using Valbetra.Dornezo.Rtdb.Logs;
 using Valbetra.Dornezo.Rtdb.Models;
 using Xunit;
 
-  // The communicator runs against the board stand-in and raises its events on a dispatcher, as
-  // the program does with the main window's dispatcher.
   public class BoardCommunicatorTests : IDisposable
   {
-    // One dispatcher thread for all tests: Mono's dispatcher does not start again after a shutdown.
-    static readonly Dispatcher Dispatcher = StartDispatcher();
-
-    readonly BoardStandIn _board = new BoardStandIn();
+    readonly BoardSession _session = new BoardSession();
+    readonly BoardStandIn _board;
     readonly BoardCommunicator _communicator;
 
     public BoardCommunicatorTests()
     {
-      _communicator = new BoardCommunicator(_board, 1, Dispatcher);
+      _board = _session.Board;
+      _communicator = _session.Communicator;
     }
 
     public void Dispose()
     {
-      _communicator.EndWork();
-    }
-
-    static Dispatcher StartDispatcher()
-    {
-      Dispatcher dispatcher = null;
-      var ready = new ManualResetEventSlim();
-      new Thread(() => { dispatcher = Dispatcher.CurrentDispatcher; ready.Set(); Dispatcher.Run(); }) { IsBackground = true }.Start();
-      ready.Wait();
-      return dispatcher;
+      _session.Dispose();
     }
 
     void SetParameter(ParameterNames name, RawData raw)
     {
-      _board[(int)name * 2] = raw.Low;
-      _board[(int)name * 2 + 1] = raw.High;
+      _session.Set(name, raw);
     }
 
     static void WaitFor(Func<bool> condition)
     {
-      var end = DateTime.Now.AddSeconds(10);
-      while (!condition() && DateTime.Now < end)
-      {
-        Thread.Sleep(20);
-      }
-      Assert.True(condition());
+      BoardSession.WaitFor(condition);
     }
 
     [Fact]
     public void PolledAndWrittenParametersReachTheDatabaseAndItsHandlers()
     {
-      var rtdb = new RealTimeDataBase(new RtdbConstStorage());
-      var dataManager = new DataManager(rtdb);
-      dataManager.Init();
+      var dataManager = _session.DataManager;
       SetParameter(ParameterNames.RamIdxT1, 21.5f.ToRaw());
       SetParameter(ParameterNames.FANStep1Setting, 0u.ToRaw());
-      _communicator.ParamsDataReaded += data => { foreach (var raw in data) rtdb.SetNewData(raw); };
 
       _communicator.ParamsRead(new SubscribParameters(new[] { ParameterNames.RamIdxT1 }));
       _communicator.ParamsWrite(new ParameterRawData(ParameterNames.FANStep1Setting, 40u.ToRaw()));
