@@ -405,7 +405,7 @@ namespace Valbetra.Dornezo.Configurator.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The fan unit will now restart. If it does not restart automatically, you may manually restart it..
+        ///   Looks up a localized string similar to The program will now restart. If it does not restart automatically, you may manually restart it..
         /// </summary>
         public static string Main_RestartApplicationMessage {
             get {
