@@ -544,9 +544,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             _filterRemainingTime = filterRemTime;
             _filterRemainingTime.Changed += ProcessFilter;
 
-            // Seeded once from the current fan speed. Later fanSpeed changes update only FanValue.
-            // The counter resyncs from FanValue when UpFanValue is used outside manual mode.
-            _speedfanvalue = fanSpeed.Value;
+            // The step counter is seeded from FanValue on each click (UpFanValue).
             fanSpeed.Changed += () => { FanValue = fanSpeed.Value; };
 
 	        FANStep0Setting.Changed += () =>
@@ -774,6 +772,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 	    /// </summary>
 	    public void UpFanValue()
 	    {
+            // Seeded from the speed shown, so the step goes up from what the user sees.
+            _speedfanvalue = FanValue;
             if (_isManual)
             {
                 if (_speedfanvalue == 4)
@@ -797,9 +797,6 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             }
             else
 	        {
-                // Synced here so the first step after entering manual mode starts from the speed
-                // currently shown.
-                _speedfanvalue = FanValue;
                 OnTakeMode(BoardBusinessLogicStates.Manual);
             }
 	    }

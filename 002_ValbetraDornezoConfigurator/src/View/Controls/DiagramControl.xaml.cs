@@ -36,7 +36,8 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
         private void Chart_MouseDown(object sender, MouseButtonEventArgs args)
         {
             // Only clicks whose original source is the Border raise the fan level. Its Transparent
-            // background keeps it hit-testable.
+            // background keeps it hit-testable, and the fan number inside it is not hit-testable,
+            // so clicks on the number reach the Border too.
             if (args.OriginalSource is Border)
             {
                 diagramVm = this.DataContext as DiagramViewModel;
