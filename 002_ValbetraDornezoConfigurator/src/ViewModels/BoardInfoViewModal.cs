@@ -870,18 +870,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             switch (transportState)
             {
                 case HardwarePeripheryState.Opened:
-                    // Once Step4Enable is set the reset result is already on screen, so reopening
-                    // the port does not start another completion round. Closing the port clears
-                    // Step4Enable again.
-                    if (Step4Enable == true)
-                    {
-                        break;
-                    }
-                    // The timer first fires after 50 ms. ReadCalibrationFromDevice disposes it on
-                    // that first tick, so the 2000 ms period never repeats. The callback runs on a
-                    // thread-pool thread.
-                    TimerCallback tc = ReadCalibrationFromDevice;
-                    _timer = new Timer(tc, null, 50, 2000);
+                    // A port open arms no factory-reset completion check; only the wizard's save
+                    // (OnSave) does.
                     break;
                 case HardwarePeripheryState.Opening:
                     break;
@@ -1001,10 +991,15 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                     RaisePropertyChanged("DemandTempControllerEnable");
                     // The default minimum fan speed is loaded only when the controller is switched
                     // on. The fan setting event is raised on both on and off transitions, but not
-                    // when the value is unchanged.
+                    // when the value is unchanged, nor when the unit has no default. A value read
+                    // from the board does not come through here.
                     if (_demandTempControllerEnable)
                     {
                         RawData rd = GetParameterRawData(ParameterNames.FanSpeedMinInDemand);
+                        if (rd.RawValue == UInt32.MaxValue)
+                        {
+                            return;
+                        }
                         _fanDemandSetting.UpdateValue(rd.RawValue);
                     }
                     OnFanSpeedMaxInDemandTempValue(_fanDemandSetting);
@@ -1092,8 +1087,13 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                                     BoolRtdbDataHandler demandTempControllerEnable, UIntRtdbDataHandler fanDemandSetting,
                                     UIntRtdbDataHandler brdWorkTimeUnsafe)
         {
-            demandTempControllerEnable.Changed +=
-                () => { DemandTempControllerEnable = demandTempControllerEnable.Value; };
+            // A value read from the board is only shown: the setter would write the fan setting
+            // back to the board.
+            demandTempControllerEnable.Changed += () =>
+            {
+                _demandTempControllerEnable = demandTempControllerEnable.Value;
+                RaisePropertyChanged("DemandTempControllerEnable");
+            };
             // A board value received later overwrites the default loaded when the controller was
             // switched on.
             fanDemandSetting.Changed += () => { _fanDemandSetting.UpdateValue(fanDemandSetting.Value); };
@@ -1154,9 +1154,9 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                 // the latest read value.
                 systemBoardId = systemInfo.BoardSystems;
 
-                // This branch runs only after a port open armed _isFinish. The reset counts as
-                // successful when the board id read back matches OldBoardID, which was recorded
-                // when the factory reset data was built.
+                // This branch runs only after the factory reset wizard's save armed _isFinish. The
+                // reset counts as successful when the board id read back matches OldBoardID, which
+                // was recorded when the factory reset data was built.
                 if (_isFinish == true)
                 {
                     Step4Enable = true;
@@ -1421,9 +1421,10 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             if (this._bypassSummerUpdate && this._bypassUpdate)
             {
                 this._bypassVm.IsSelected = this._isbypassselect & this._isbypasssummerselect;
-                // Setting IsBypassEnabled raises the bypass temperature events. Disabling sends 0
-                // for both; enabling sends defaults.
-                this.IsBypassEnabled = this._isbypassselect & this._isbypasssummerselect;
+                // The state read from the board is stored without the IsBypassEnabled setter, whose
+                // bypass temperature events would write 0 or the defaults back to the board.
+                this._isBpEnabled = this._isbypassselect & this._isbypasssummerselect;
+                RaisePropertyChanged("IsBypassEnabled");
             }
             return this.IsBypassEnabled;
         }
@@ -1443,7 +1444,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             if (this._bypassSummerUpdate && this._bypassUpdate)
             {
                 this._bypassVm.IsSelected = this._isbypassselect & this._isbypasssummerselect;
-                this.IsBypassEnabled = this._isbypassselect & this._isbypasssummerselect;
+                this._isBpEnabled = this._isbypassselect & this._isbypasssummerselect;
+                RaisePropertyChanged("IsBypassEnabled");
             }
             return this.IsBypassEnabled;
         }
@@ -1527,7 +1529,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         /// <summary>
         /// The order matters. The reset data is sent first, then every parameter is requested
         /// again, and then step 3 shows the wait message. OnLoad clears the cached SystemInfo value
-        /// so the read-back is processed even if the raw value is unchanged.
+        /// so the read-back is processed even if the raw value is unchanged. Only this save arms
+        /// the completion check.
         /// </summary>
         private void OnSave()
         {
@@ -1538,6 +1541,11 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             }
             OnLoad();
             OnStep3();
+            // The timer first fires after 50 ms. ReadCalibrationFromDevice disposes it on that
+            // first tick, so the 2000 ms period never repeats. The callback runs on a thread-pool
+            // thread.
+            TimerCallback tc = ReadCalibrationFromDevice;
+            _timer = new Timer(tc, null, 50, 2000);
         }
 
         private void OnSaveRequest(IEnumerable<ParameterRawData> prmRawData)
@@ -1629,8 +1637,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 
         private void ReadCalibrationFromDevice(object data)
         {
-            // The timer is disposed on its first tick so this runs once per open. _isFinish makes
-            // the next SystemInfo notification finish the guided reset.
+            // The timer is disposed on its first tick so this runs once per wizard save. _isFinish
+            // makes the next SystemInfo notification finish the guided reset.
             _timer.Dispose();
             Message = "Please wait";
             _isFinish = true;
