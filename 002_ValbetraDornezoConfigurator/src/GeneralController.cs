@@ -326,6 +326,10 @@ namespace Valbetra.Dornezo.Configurator
             _confVm.MainTabViewModel.BoardInfoViewModal.ResetFilterTime +=
                 () => _boardCmn.ParamsWrite(new ParameterRawData(
                     ParameterNames.Reset_Filter_Timers, RtdbDataConverter.ToRaw(1)));
+            // A reset clears the put-in-operation date: 0 reads back as "not put in operation".
+            _confVm.MainTabViewModel.BoardInfoViewModal.ExploitationDateTimeReset +=
+                () => _boardCmn.ParamsWrite(new ParameterRawData(
+                    ParameterNames.StartExploitationDateStamp, RtdbDataConverter.ToRaw(0)));
 
             _confVm.MainTabViewModel.DiagramViewModel.SaveRequest += 
                 prd => _boardCmn.ParamsWrite(prd);
@@ -339,6 +343,8 @@ namespace Valbetra.Dornezo.Configurator
 
             _confVm.SettingsViewModel.SaveWp11Request += OnSettingsViewModelOnSaveRequest;
             _confVm.SettingsViewModel.LoadWp11Request += OnSettingsViewModelOnLoadRequest;
+            // The week program editor follows the house page's housing kind.
+            _confVm.SettingsViewModel.House.HousingKindChanged += _confVm.SettingsViewModel.BoardInfoViewModal.UpdateProgramm11BySocial;
             _confVm.TestsViewModel.LoadRequest += pns => _boardCmn.ParamsOnceRead(pns);
             _confVm.TestsViewModel.Bypass.SetTestType += prd => _boardCmn.ParamsWrite(prd);            
             _confVm.TestsViewModel.Preheater.SetTestType += prd => _boardCmn.ParamsWrite(prd);
@@ -490,6 +496,8 @@ namespace Valbetra.Dornezo.Configurator
             _boardCmn = boardCommunicator;
             
             _boardCmn.ParamsDataReaded += BoardCmnParamsDataReaded;
+            // The status bar shows the board name the session reads; the demo sets its own.
+            _dataManager.BoardName.Changed += () => { _confVm.GeneralInformationViewModel.BoardName = _dataManager.BoardName.Value; };
 
             var ad = InstanceManager.Container.Resolve<IActionDistributor>() as ActionDistributor;
             // The communicator is registered as an observer of the resolved action distributor.

@@ -84,6 +84,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             {
                 roles = value;
                 RaisePropertyChanged("Role");
+                RaisePropertyChanged("StringRole");
             }
         }
 

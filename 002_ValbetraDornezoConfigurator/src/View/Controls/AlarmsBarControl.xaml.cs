@@ -84,8 +84,8 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
                 // its position. Otherwise it is rebuilt and restarts at index 0.
                 if (vm.ListCurrentAlarms.Count == this.informations.Length)
                 {
-                    var eq = vm.ListCurrentAlarms[vm.ListCurrentAlarms.Count - 1];
-                    if (eq.ToString().ToUpper() == this.informations[this.informations.Length - 1].ToUpper())
+                    var eq = AlarmLogViewModel.GetNameAndDescript(vm.ListCurrentAlarms[vm.ListCurrentAlarms.Count - 1]);
+                    if (eq.ToStringRol().ToUpper() == this.informations[this.informations.Length - 1].ToUpper())
                     {
                         return;
                     }
