@@ -7,6 +7,7 @@ using Valbetra.Dornezo.Configurator.Models;
 using Valbetra.Dornezo.Rtdb.Logs;
 using Valbetra.Dornezo.Configurator.ViewModels;
 using Valbetra.Dornezo.Configurator.Properties;
+using Valbetra.Dornezo.Configurator.Policy;
 
 namespace Valbetra.Dornezo.Configurator.Utils
 {
@@ -95,12 +96,19 @@ namespace Valbetra.Dornezo.Configurator.Utils
                 Resources.Plot_RH3CorrectedTitle, Resources.Plot_VOC
                 , Resources.Plot_HAC_CO2Tltle, Resources.Plot_PreheaterDutyCycleTitle, Resources.Plot_BypassState,
                 Resources.Plot_Di1InputTitle, Resources.Plot_Di2InputTitle};
+        /// <summary>
+        /// The trends in the same order as headers.
+        /// </summary>
+        private readonly CitizenId[] trendIds = new CitizenId[] { CitizenId.TrandRamIdxT5,
+                CitizenId.TrandRamIdxT1, CitizenId.TrandRamIdxT2, CitizenId.TrandRamIdxT3, CitizenId.TrandRamIdxT4,
+                CitizenId.TrandHALTaho1, CitizenId.TrandHALTaho2, CitizenId.TrandRamIdxRh3Corrected, CitizenId.TrandVOC,
+                CitizenId.TrandHACCO2Val, CitizenId.TrandPreheaterDutyCycle, CitizenId.TrandHALByp_State,
+                CitizenId.TrandHALDI1, CitizenId.TrandHALDI2};
         private uint bypassstate;
         /// <summary>
-        /// One bit per recognised column is added by GetColumnId. The start value has the two
-        /// lowest bits clear.
+        /// One bit per recognised column is added by GetColumnId. It starts with no bits set.
         /// </summary>
-        public uint HistoryMask { get; set; }=0xFFFFFFFC;
+        public uint HistoryMask { get; set; }
         public StringBuilder Convert(IHistoryStorage storage)
         {
             // When BypassState is 0x01, the F and R titles are swapped here and the F and R values
@@ -164,57 +172,33 @@ namespace Valbetra.Dornezo.Configurator.Utils
         }
 
         /// <summary>
-        /// Writes only trends whose IsTaken is set. A column's position depends on its trend index
-        /// and on the number of trends. The header switch and the value switch must map each index
-        /// the same way, or titles and values shift apart.
+        /// Writes only trends whose IsTaken is set, in trend order. Old versions leave the bypass
+        /// state out of Trends; each column is keyed on its trend, so titles and values stay
+        /// together whatever the list holds.
         /// </summary>
         public StringBuilder Convert(IHistoryStorage storage, ChartViewModel chart)
+        {
+            return Convert(storage, chart.Trends.Where(trend => trend.IsTaken).Select(trend => trend.Id), chart.stateab);
+        }
+
+        /// <summary>
+        /// Writes the columns of the given trends. A trend's place in trendIds is its index in the
+        /// switch below and its title's index in headers.
+        /// </summary>
+        public StringBuilder Convert(IHistoryStorage storage, IEnumerable<CitizenId> taken, SwicthAorBState stateab)
         {
             if (storage == null)
             {
                 throw new ArgumentNullException("storage");
             }
-            bypassstate = SystemNumberRtdbDataHandler.BypassState;
+            var columns = taken.Select(id => Array.IndexOf(trendIds, id)).ToArray();
             var result = new StringBuilder();
 
             // Number and time stamp are always written, whatever trends are taken.
             result.AppendFormat("{0}\t {1}\t ", Number,TimeStamp);
-            for (var i = 0; i < chart.Trends.Count(); i++)
+            foreach (var i in columns)
             {
-                if (chart.Trends.ElementAt(i).IsTaken)
-                {
-                    switch (i)
-                    {
-                        case 14:
-                            if (chart.Trends.Count()==16)
-                            {
-                                result.AppendFormat("{0}\t", headers[16]);
-                            }
-                            else
-                            {
-                                result.AppendFormat("{0}\t", headers[i]);
-                            }
-                            break;
-                        case 15:
-                            if (chart.Trends.Count()==16)
-                            {
-                                result.AppendFormat("{0}\t", headers[17]);
-                            }
-                            else
-                            {
-                                result.AppendFormat("{0}\t", headers[16]);
-                            }
-                            break;
-                        case 16:
-                            result.AppendFormat("{0}\t", headers[17]);
-                            break;
-                        default:
-                            result.AppendFormat("{0}\t", headers[i]);
-                            break;
-                    }
-                      
-                }
-
+                result.AppendFormat("{0}\t", headers[i]);
             }
             result.AppendLine();
 
@@ -229,10 +213,8 @@ namespace Valbetra.Dornezo.Configurator.Utils
                 counter++;
                 result.AppendFormat("{0}\t {1}\t ", counter, entry.TimeStamp);
               
-                for (var i = 0; i < chart.Trends.Count(); i++)
+                foreach (var i in columns)
                 {
-                    if (chart.Trends.ElementAt(i).IsTaken)
-                    {
                         switch (i)
                         {
                             case 0:
@@ -253,21 +235,21 @@ namespace Valbetra.Dornezo.Configurator.Utils
                             case 5:
                                 // Trends 5 and 6 swap fans by switch position: PositionA gives
                                 // Taho1 then Taho2, and PositionB gives the reverse.
-                                if (chart.stateab == SwicthAorBState.PositionA)
+                                if (stateab == SwicthAorBState.PositionA)
                                 {
                                     result.AppendFormat("{0}\t", entry.HALTaho1.Value);
                                 }
-                                if (chart.stateab == SwicthAorBState.PositionB)
+                                if (stateab == SwicthAorBState.PositionB)
                                 {
                                     result.AppendFormat("{0}\t", entry.HALTaho2.Value);
                                 }
                                 break;
                             case 6:
-                                if (chart.stateab == SwicthAorBState.PositionA)
+                                if (stateab == SwicthAorBState.PositionA)
                                 {
                                     result.AppendFormat("{0}\t", entry.HALTaho2.Value);
                                 }
-                                if (chart.stateab == SwicthAorBState.PositionB)
+                                if (stateab == SwicthAorBState.PositionB)
                                 {
                                     result.AppendFormat("{0}\t", entry.HALTaho1.Value);
                                 }
@@ -285,61 +267,19 @@ namespace Valbetra.Dornezo.Configurator.Utils
                                 result.AppendFormat("{0}\t", entry.PreheaterDutyCycle.Value);
                                 break;
                             case 11:
-                                // With 14 trends, indices 11 to 13 are bypass state, DI1 and DI2.
-                                // With any other count, 11 and 12 are the bypass relays and 13 is
-                                // DI1.
-                                if (chart.Trends.Count()==14)
-                                {
-                                    // Casting to the private enum writes its name, so raw 0x20 is
-                                    // written as "Closing". GetEntry reads these names back. A raw
-                                    // value with no matching name is written as a number and read
-                                    // back as state 0x00.
-                                    result.AppendFormat("{0}\t", (BypassActualState)(int)entry.BypassActualState.Value);
-                                }
-                                else
-                                {
-                                    if (bypassstate == 0x01)
-                                    {
-                                        result.AppendFormat("{0}\t", entry.HALByp_R.Value);
-                                    }
-                                    else
-                                    {
-                                        result.AppendFormat("{0}\t", entry.HALByp_F.Value);
-                                    }
-                                }
+                                // Casting to the private enum writes its name, so raw 0x20 is
+                                // written as "Closing". GetEntry reads these names back. A raw
+                                // value with no matching name is written as a number and read
+                                // back as state 0x00.
+                                result.AppendFormat("{0}\t", (BypassActualState)(int)entry.BypassActualState.Value);
                                 break;
                             case 12:
-                                if (chart.Trends.Count()==14)
-                                {
-                                    result.AppendFormat("{0}\t", entry.HALDI1.Value);
-                                }
-                                else
-                                {
-                                    if (bypassstate == 0x01)
-                                    {
-                                        result.AppendFormat("{0}\t", entry.HALByp_F.Value);
-                                    }
-                                    else
-                                    {
-                                        result.AppendFormat("{0}\t", entry.HALByp_R.Value);
-                                    }
-                                }
+                                result.AppendFormat("{0}\t", entry.HALDI1.Value);
                                 break;
                             case 13:
-                                if (chart.Trends.Count()==14)
-                                {
-                                    result.AppendFormat("{0}\t", entry.HALDI2.Value);
-                                }
-                                else
-                                {
-                                    result.AppendFormat("{0}\t", entry.HALDI1.Value);
-                                }
-                                break;
-                            case 16:
                                 result.AppendFormat("{0}\t", entry.HALDI2.Value);
                                 break;
                         }
-                    }
                 }
                 result.AppendLine();
             }
@@ -410,7 +350,7 @@ namespace Valbetra.Dornezo.Configurator.Utils
                 }
                 if (EqualColumnHeader(h, Plot_BypassStateStatus))
                 {
-                    HistoryMask += (HistoryMask += 0x00020000);
+                    HistoryMask += 0x00020000;
                     return Columns.BypassStatus;
                 }
                 if (EqualColumnHeader(h, Di1InputStatus))
