@@ -127,14 +127,14 @@ namespace Valbetra.Dornezo.Configurator.DeviceLogsManager
                     int calculatedIndex;
 
                     // At a count of 100 the array is sized from the buffer, so 512 bytes gives
-                    // (512-8)/5 = 100 slots. Slots index+1 and up are filled first, then the loop
+                    // (512-8)/5 = 100 slots. Slots index and up are filled first, then the loop
                     // below continues from the same ptr for slots 0 to index-1.
                     if (count == 100)
                     {
                         calculatedIndex = (resp.Length - 8)/5;
                         items = new AlarmLogEntry[calculatedIndex];
 
-                        for (int i = index + 1; i < calculatedIndex; i++)
+                        for (int i = index; i < calculatedIndex; i++)
                         {
                             int timeStamp = BitConverter.ToInt32(resp, ptr);
                             ptr += 4;
