@@ -8,7 +8,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
     using System.Windows.Threading;
 
     using GalaSoft.MvvmLight;
-    using GalaSoft.MvvmLight.Command;
+    using GalaSoft.MvvmLight.CommandWpf;
 
     using Unity;
 
