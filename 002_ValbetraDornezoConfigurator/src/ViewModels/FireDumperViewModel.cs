@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Windows.Input;
 using Valbetra.Dornezo.Configurator.Models;
 using GalaSoft.MvvmLight.CommandWpf;
@@ -75,7 +76,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             // Сервис - настройки.
             systemSettings = InstanceManager.Container.Resolve<ISystemSettings>();
             // Must exist before the OnLoad call below, which clears it.
-            FPCResultsTests = new List<FPCResultTest>();
+            FPCResultsTests = new ObservableCollection<FPCResultTest>();
 
             #region Прогружаем параметры в разсылаем
 
@@ -402,7 +403,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         /// <summary>
         /// Получает результаты тестов.
         /// </summary>
-        public List<FPCResultTest> FPCResultsTests { get; }
+        public ObservableCollection<FPCResultTest> FPCResultsTests { get; }
 
         public String strFPCValue
         {
@@ -534,8 +535,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                 });
    
 
-                // List<T> raises no change events of its own. The view is therefore told through
-                // the property name, once after the clear and again after the refill.
+                // The collection tells the view of the clear and of each entry added.
                 FPCResultsTests.Clear();
                 RaisePropertyChanged("FPCResultsTests");
                 foreach (FPCResultTest res in listTests)
