@@ -1,6 +1,7 @@
 // Stand-in for ComponentOne's C1.WPF.C1Chart.C1Chart: a plain control that holds a ChartData
-// (its XAML content) and lays its series out on top of each other, so they take part in layout,
-// visibility, mouse input and rendering (Export.SaveImage). It plots no curves.
+// (its XAML content, kept as a logical child so its bindings see the DataContext) and lays its
+// series out on top of each other over the whole chart, so they take part in layout, visibility,
+// mouse input and rendering (Export.SaveImage). Each series draws its own curve (DataSeries).
 using System;
 using System.Collections;
 using System.Collections.Specialized;
@@ -39,7 +40,7 @@ namespace C1.WPF.C1Chart
 
         protected override IEnumerator LogicalChildren
         {
-            get { return new[] { host }.GetEnumerator(); }
+            get { return (Data == null ? new object[] { host } : new object[] { host, Data }).GetEnumerator(); }
         }
 
         protected override Visual GetVisualChild(int index)
@@ -55,9 +56,15 @@ namespace C1.WPF.C1Chart
             var oldData = e.OldValue as ChartData;
             var newData = e.NewValue as ChartData;
             if (oldData != null)
+            {
                 oldData.Children.CollectionChanged -= chart.OnSeriesChanged;
+                chart.RemoveLogicalChild(oldData);
+            }
             if (newData != null)
+            {
                 newData.Children.CollectionChanged += chart.OnSeriesChanged;
+                chart.AddLogicalChild(newData);
+            }
             chart.ShowSeries();
         }
 
@@ -72,7 +79,10 @@ namespace C1.WPF.C1Chart
             if (Data == null)
                 return;
             foreach (var series in Data.Children)
+            {
+                series.Data = Data;
                 host.Children.Add(series);
+            }
         }
     }
 }
