@@ -84,6 +84,7 @@ namespace Valbetra.Dornezo.Rtdb
             ParameterNames.ControlActual1,
             ParameterNames.ControlActual2,
             ParameterNames.CurrentBLState,
+            ParameterNames.CurrentDateTime,
             ParameterNames.DataForTIUStatus,
             ParameterNames.ExtractFANCtrl,
             ParameterNames.FPCAlarmCount,
