@@ -438,11 +438,11 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                             data = RtdbDataConverter.ToRaw(inputInt);
                             break;
                         case ParameterTypes.Float:
-                            // Change "." on "," because FloatEditor.Text returns "." always.
+                            // The limits are stored with "." whatever the culture (see the constructor).
                             float fValue, fMax, fMin;
                             float inputFloat = float.TryParse(parameterViewModel.Editor, out fValue) ? fValue : default(float);
-                            float maxFloat = float.TryParse(parameterViewModel.Range.Max.Replace('.', ','), out fMax) ? fMax : default(float);
-                            float minFloat = float.TryParse(parameterViewModel.Range.Min.Replace('.', ','), out fMin) ? fMin : default(float);
+                            float maxFloat = float.TryParse(parameterViewModel.Range.Max, NumberStyles.Float, CultureInfo.InvariantCulture, out fMax) ? fMax : default(float);
+                            float minFloat = float.TryParse(parameterViewModel.Range.Min, NumberStyles.Float, CultureInfo.InvariantCulture, out fMin) ? fMin : default(float);
                             if (inputFloat > maxFloat)
                             {
                                 inputFloat = maxFloat;
