@@ -490,7 +490,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             boardInfoViewModal.ShowMessage = !value;
         }
 
-        private void RaiseReadRequest()
+        public void RaiseReadRequest()
         {
             if (ReadRequest != null)
             {

@@ -244,6 +244,8 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
                     {
                         Thread.Sleep(1000);
                     } while (!suvm.IsConnected);
+                    // The unit runs the new firmware: a full read shows its version.
+                    suvm.RaiseReadRequest();
                     // Forcing CountDown to zero ends the open-ended ConnectUSB step. The next tick
                     // decrements it to -1, shows the connected message, clears WaitNextStep and
                     // stops the timer.
