@@ -19,7 +19,7 @@ using Xunit;
   // the program.
   public class StartDataTests
   {
-    static XDocument Resource(string path)
+    internal static XDocument Resource(string path)
     {
       var assembly = typeof(XmlRtdbHandler).Assembly;
       using (var reader = new ResourceReader(assembly.GetManifestResourceStream("EvdaNo.g.resources")))
