@@ -164,11 +164,20 @@ namespace Valbetra.Dornezo.Rtdb
 
         public UIntRtdbRow DayLightSavingTimeEnabled => (UIntRtdbRow)_rows[ParameterNames.DayLightSavingTimeEnabled];
 
-        public UIntRtdbRow DefaultIPAddress => (UIntRtdbRow)_rows[ParameterNames.DefaultIPAddress];
+        /// <summary>
+        /// The InCscaniaddr row: the static address the network page shows and writes.
+        /// </summary>
+        public UIntRtdbRow DefaultIPAddress => (UIntRtdbRow)_rows[ParameterNames.InCscaniaddr];
 
-        public UIntRtdbRow DefaultIPGateway => (UIntRtdbRow)_rows[ParameterNames.DefaultIPGateway];
+        /// <summary>
+        /// The InCscaniGW row.
+        /// </summary>
+        public UIntRtdbRow DefaultIPGateway => (UIntRtdbRow)_rows[ParameterNames.InCscaniGW];
 
-        public UIntRtdbRow DefaultIPMask => (UIntRtdbRow)_rows[ParameterNames.DefaultIPMask];
+        /// <summary>
+        /// The InCscanimask row.
+        /// </summary>
+        public UIntRtdbRow DefaultIPMask => (UIntRtdbRow)_rows[ParameterNames.InCscanimask];
 
         /// <summary>
         /// The prmDefrostEffLimit row.

@@ -20,7 +20,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         private readonly ISystemSettings systemSettings;
         /// <summary>
         /// Set by ResetNetworkSetting and cleared by the next GetRtdbData or OnApply. While it is
-        /// set and DHCP is on, the N properties show the reset set.
+        /// set, the N properties show the reset set, which GetRtdbData writes.
         /// </summary>
         private bool bReset;
         private bool isDhcp;
@@ -60,14 +60,15 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             }
         }
         /// <summary>
-        /// With DHCP on this returns the live gateway, or the reset one while bReset is set. With
-        /// DHCP off it returns the default gateway. The setter only replaces the default instance.
+        /// While bReset is set this returns the reset gateway. Otherwise it returns the live gateway
+        /// with DHCP on and the default gateway with DHCP off. The setter only replaces the default
+        /// instance.
         /// </summary>
         public IpAddressViewModel NGateway
         {
             get
             {
-                if (true == isDhcp)
+                if (true == isDhcp || true == bReset)
                 {
                     if (true == bReset)
                     {
@@ -92,7 +93,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         {
             get
             {
-                if (true == isDhcp)
+                if (true == isDhcp || true == bReset)
                 {
                     if (true == bReset)
                     {
@@ -117,7 +118,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         {
             get
             {
-                if (true == isDhcp)
+                if (true == isDhcp || true == bReset)
                 {
                     if (true == bReset)
                     {
