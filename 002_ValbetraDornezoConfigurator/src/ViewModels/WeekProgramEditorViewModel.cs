@@ -570,7 +570,9 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                     break;
             }
 
-            // All six notifications are raised because any of the flags may have changed.
+            // All seven notifications are raised because the state and any of the flags may have
+            // changed.
+            RaisePropertyChanged("HourState");
             RaisePropertyChanged("FanStep1");
             RaisePropertyChanged("FanStep2");
             RaisePropertyChanged("FanStep3");
