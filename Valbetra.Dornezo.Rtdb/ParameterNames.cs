@@ -215,7 +215,7 @@ namespace Valbetra.Dornezo.Rtdb
         Hf1MajorFirmwareVersion = 162,
         Hf1MinorFirmwareVersion = 163,
         HistoryLogCount = 164,
-        HistoryLogFunctionMask = 165,
+        HistoryLogFunctionMask = HistoryRecordMask,
         HistoryLogInterval = 166,
         HISTORY_TIMER = HistoryLogInterval,
         HistoryRecordMask = 167,

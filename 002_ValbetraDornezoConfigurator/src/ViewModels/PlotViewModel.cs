@@ -713,7 +713,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         void OnSettingsReset()
         {
             // The reset is sent only when TypeReset is 0; any other value does nothing. After
-            // sending, OnLoad reads the settings back.
+            // sending, OnSettingsLoad reads the settings back.
             if (_systemSettings.CustomerSettings.TypeReset == 0)
             {
                 var prdsData = new[]
@@ -722,7 +722,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                         RtdbDataConverter.ToRaw(2u))
                 };
                 OnRestoreToDefaults(prdsData);
-                OnLoad();
+                OnSettingsLoad();
             }
         }
 
