@@ -79,6 +79,10 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 
             this.RVoc.ReadRequest += () => UpadteValues();
             this.RCO2.ReadRequest += () => UpadteValues();
+            // The level chosen in the VOC and CO2 lists is the level that RVoc and RCO2 give the
+            // columns from firmware 0x260 on.
+            this.Voc.Changed += item => RVoc.Value = (int)item.Value;
+            this.CO2.Changed += item => RCO2.Value = (int)item.Value;
             this.DemandPBand.ReadRequest += () => UpadteValuesPBand();
 
             _currentSetpointState = new Table.Collumn();
@@ -841,8 +845,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             _currentSetpointState.Co2.Ppm3 = _systemSettings.CustomerSettings.prmPPM3External;
             DemandTempControllerEnable = _systemSettings.CustomerSettings.prmDemandTempControllerEnable != 0;
             DemandPBand.Value = _systemSettings.CustomerSettings.prmDemandTempControllerPBand;
-            // The range values are derived from the reset thresholds before the selections are
-            // forced to Low below.
+            // The range values are derived from the reset thresholds; the selections forced to Low
+            // below then set them, and the columns, to Low.
             RVoc.Value = GetSetPointInt(_currentSetpointState);
             RCO2.Value = GetSetPointCO2Int(_currentSetpointStateCo2);
             RaisePropertyChanged("VOC_Low");
