@@ -201,8 +201,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                 if (_isVersion277 == value) return;
                 _isVersion277 = value;
                 RaisePropertyChanged("IsVersion277");
+                // The demand minimum is written on 277 too, so it keeps loading its ratio.
                 _fanco2Setting.Is277Version = _isVersion277;
-                _fanDemandSetting.Is277Version = _isVersion277;
                 _fanHumiditySetting.Is277Version = _isVersion277;
                 _fanTemperatureSetting.Is277Version = _isVersion277;
                 _fanvocSetting.Is277Version = _isVersion277;
@@ -302,11 +302,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         {
             get
             {
-                // Before version 300 the index always reads 2, so every write from those versions
-                // sends 3 as the auto-setback value.
-                if (IsVersion300 == false)
-                    return 2;
-
+                // Follows the unit's value; it stays 2 (value 3) on firmware that never reports it.
                 return _autoSetbackToIndex;
             }
             set
