@@ -365,6 +365,9 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                     // Rebuilt after the flags are final because the temperature row depends on
                     // them.
                     BoardSystemHandle(null);
+                    // A demand minimum read before the firmware was known is loaded again under
+                    // the final flags, so a save does not write a ratio that was never loaded.
+                    _fanDemandSetting.UpdateValue(dataManager.FanSpeedMinInDemand.Value);
                 }
             };
 
