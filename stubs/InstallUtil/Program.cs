@@ -26,7 +26,9 @@ using System.Reflection;
         }
 
         var installer = (Installer)Activator.CreateInstance(type);
-        installer.Context = new InstallContext(null, new[] { "assemblypath=" + path });
+        // Set as given: Mono's InstallContext(logFile, commandLine) lowercases the values it parses.
+        installer.Context = new InstallContext();
+        installer.Context.Parameters["assemblypath"] = path;
         if (uninstall)
         {
           installer.Uninstall(new Hashtable());

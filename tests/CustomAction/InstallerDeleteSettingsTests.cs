@@ -1,17 +1,16 @@
 namespace Configurator.Tests.CustomAction
 {
 using System;
-using System.Collections;
-using System.Configuration.Install;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using CustomActionDeleteFiles;
 using Xunit;
 
-  // Runs the installer class as InstallUtil does: a Context with assemblypath (Mono's InstallContext
-  // keeps a leading slash in the key, so none is written), then Install or
-  // Uninstall. The desktop is pointed at a temporary home; the Start menu folder is empty under
-  // Mono, so its shortcut lands under the current folder, which is the temporary home too.
+  // Runs the installer class through the host stand-in (stubs/InstallUtil) on a copy of the DLL in
+  // a folder with capitals, which the shortcuts must keep. The desktop is pointed at a temporary
+  // home; the Start menu folder is empty under Mono, so its shortcut lands under the current
+  // folder, which is the temporary home too.
   public class InstallerDeleteSettingsTests : IDisposable
   {
     readonly string _home = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
@@ -19,7 +18,8 @@ using Xunit;
 
     public InstallerDeleteSettingsTests()
     {
-      Directory.CreateDirectory(Path.Combine(_home, "app"));
+      Directory.CreateDirectory(Path.Combine(_home, "App"));
+      File.Copy(typeof(InstallerDeleteSettings).Assembly.Location, Path.Combine(_home, "App", "CustomActionDeleteFiles.dll"));
       Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", Path.Combine(_home, "Desktop"));
       Environment.CurrentDirectory = _home;
     }
@@ -40,33 +40,33 @@ using Xunit;
       return Directory.Exists(folder) ? Directory.GetFiles(folder, "*.lnk", SearchOption.AllDirectories) : new string[0];
     }
 
-    InstallerDeleteSettings Installer()
+    // InstallUtil.exe [/u] <dll>
+    void InstallUtil(params string[] args)
     {
-      var installer = new InstallerDeleteSettings();
-      installer.Context = new InstallContext(null, new[] { "assemblypath=" + Path.Combine(_home, "app", "CustomActionDeleteFiles.dll") });
-      return installer;
+      var main = Assembly.Load("InstallUtil").GetType("InstallUtil.Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
+      main.Invoke(null, new object[] { args.Concat(new[] { Path.Combine(_home, "App", "CustomActionDeleteFiles.dll") }).ToArray() });
     }
 
     [Fact]
     public void InstallCreatesBothShortcutsAndKeepsExistingOne()
     {
-      Installer().Install(new Hashtable());
+      InstallUtil();
       var desktop = Shortcuts(DesktopFolder).Single();
       File.WriteAllText(desktop, "old");
 
-      Installer().Install(new Hashtable());
+      InstallUtil();
 
       Assert.Equal("old", File.ReadAllText(desktop));
-      Assert.Contains("Target=" + Path.Combine(_home, "app") + Path.DirectorySeparatorChar, File.ReadAllText(Shortcuts(ProgramsFolder).Single()));
+      Assert.Contains("Target=" + Path.Combine(_home, "App") + Path.DirectorySeparatorChar, File.ReadAllText(Shortcuts(ProgramsFolder).Single()));
     }
 
     [Fact]
     public void UninstallRemovesShortcutsAndSkipsMissingOnes()
     {
-      Installer().Install(new Hashtable());
+      InstallUtil();
       File.Delete(Shortcuts(DesktopFolder).Single());
 
-      Installer().Uninstall(new Hashtable());
+      InstallUtil("/u");
 
       Assert.Empty(Shortcuts(ProgramsFolder));
       Assert.Empty(Shortcuts(DesktopFolder));
