@@ -6,7 +6,7 @@ using Valbetra.Dornezo.Rtdb;
 using Valbetra.Dornezo.Rtdb.Models;
 using Valbetra.Dornezo.Configurator.Models;
 using System.Collections.Generic;
-using GalaSoft.MvvmLight.CommandWpf;
+using GalaSoft.MvvmLight.Command;
 using System.Threading;
 
 namespace Valbetra.Dornezo.Configurator.ViewModels
