@@ -1,6 +1,6 @@
 // Stands in for the unit's controller board (the device itself, not a library): a Modbus RTU
 // slave that answers request frames from an in-memory register map and in-memory log files,
-// for runs and tests of the configurator's communicator without hardware.
+// for the tests of the configurator's communicator (demo runs use DemoBoradCommunicator).
 namespace ControllerBoard
 {
   using System;

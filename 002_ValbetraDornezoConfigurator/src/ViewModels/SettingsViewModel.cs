@@ -21,6 +21,16 @@ using GalaSoft.MvvmLight.CommandWpf;
 
 namespace Valbetra.Dornezo.Configurator.ViewModels
 {
+#if false // A repeat of the class in VocSetpointItemViewModel.cs, left out of the build.
+    public class VocSetpointItemViewModel : EnumItemViewModel<VocSetPointKind>
+    {
+        #region Construct
+        public VocSetpointItemViewModel()
+        { }
+        #endregion
+    }
+#endif
+
     /// <summary>
     /// /        SettingsViewModel class
     /// </summary>
