@@ -164,20 +164,11 @@ namespace Valbetra.Dornezo.Rtdb
 
         public UIntRtdbRow DayLightSavingTimeEnabled => (UIntRtdbRow)_rows[ParameterNames.DayLightSavingTimeEnabled];
 
-        /// <summary>
-        /// The InCscaniaddr row: the static address the network page shows and writes.
-        /// </summary>
-        public UIntRtdbRow DefaultIPAddress => (UIntRtdbRow)_rows[ParameterNames.InCscaniaddr];
+        public UIntRtdbRow DefaultIPAddress => (UIntRtdbRow)_rows[ParameterNames.DefaultIPAddress];
 
-        /// <summary>
-        /// The InCscaniGW row.
-        /// </summary>
-        public UIntRtdbRow DefaultIPGateway => (UIntRtdbRow)_rows[ParameterNames.InCscaniGW];
+        public UIntRtdbRow DefaultIPGateway => (UIntRtdbRow)_rows[ParameterNames.DefaultIPGateway];
 
-        /// <summary>
-        /// The InCscanimask row.
-        /// </summary>
-        public UIntRtdbRow DefaultIPMask => (UIntRtdbRow)_rows[ParameterNames.InCscanimask];
+        public UIntRtdbRow DefaultIPMask => (UIntRtdbRow)_rows[ParameterNames.DefaultIPMask];
 
         /// <summary>
         /// The prmDefrostEffLimit row.
