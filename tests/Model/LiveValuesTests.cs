@@ -87,6 +87,19 @@ using Xunit;
     }
 
     [Fact]
+    public void PreheaterTestIsDisabledWithAWarningWhenT1IsAboveTheUnitsLimit()
+    {
+      InstanceManager.Container.RegisterInstance<ISystemSettings>(new ViewModels2.SettingsPagesTests.Settings { Unit = new UnitSettings { PreheaterLimit = 25 } });
+      var test = new PreheatTestViewModel();
+      test.SetDepending(_session.DataManager);
+      _session.Set(ParameterNames.RamIdxT1, 30f.ToRaw());
+      Start();
+
+      Assert.False(test.EnablePreheaterTest);
+      Assert.Equal("The test is disabled above 25 °C.", test.WarningMessagePreheaterTest);
+    }
+
+    [Fact]
     public void LiveMonitoringCarriesTheBoardsT1()
     {
       _session.Set(ParameterNames.RamIdxT1, 21.5f.ToRaw());

@@ -58,6 +58,16 @@ using Xunit;
     }
 
     [Fact]
+    public void CsvWithFansKeepsEachTitleOverItsValuesWhenTheSwitchIsNeitherAnorB()
+    {
+      var csv = new HistoryLogCsvConverter().Convert(Storage(), new[] { CitizenId.TrandHALTaho1, CitizenId.TrandHALTaho2, CitizenId.TrandRamIdxRh3Corrected }, SwicthAorBState.None).ToString();
+
+      var row = new HistoryLogCsvConverter().Parse(Lines(csv)).Single();
+
+      Assert.Equal(45, row.RamIdxRh3Corrected, 3);
+    }
+
+    [Fact]
     public void FullAlarmLogParsesAllHundredEntries()
     {
       // Register 8780 of log file 13: index 40 and count 100, then 100 five-byte entries.

@@ -6,10 +6,12 @@ using System.IO;
 using System.Linq;
 using System.Resources;
 using System.Xml.Linq;
+using Valbetra.Dornezo.Configurator.DeviceLogsManager;
 using Valbetra.Dornezo.Configurator.Models;
 using Valbetra.Dornezo.Configurator.Policy;
 using Valbetra.Dornezo.Configurator.Properties;
 using Valbetra.Dornezo.Configurator.Utils;
+using Valbetra.Dornezo.Configurator.ViewModels;
 using Valbetra.Dornezo.Rtdb;
 using Valbetra.Dornezo.Rtdb.Models;
 using Xunit;
@@ -68,6 +70,9 @@ using Xunit;
       Assert.Equal(4, dataManager.SystemID.BoardSystems);
       Assert.Equal("2.7.7", dataManager.FirmwareVer.Value.GetFirmvareVersion());
       Assert.Equal(22f, dataManager.T3.Value);
+      // The plot limits the demo history's fan speeds to the unit's maximum speed.
+      var logged = new HistoryStorageMock().Entries.Last();
+      Assert.Equal(logged.HALTaho1.Value, ChartDataFactory.CreateData(logged, dataManager.AbsolutMAXSpeed.Value).HALTaho1);
     }
 
     [Fact]

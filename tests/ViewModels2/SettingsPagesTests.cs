@@ -16,14 +16,15 @@ using Xunit;
   public class SettingsPagesTests
   {
     // What the pages resolve from the container: the customer settings and the policeman.
-    class Settings : ISystemSettings
+    internal class Settings : ISystemSettings
     {
+      public UnitSettings Unit;
       public bool IsDemoSettings { get; set; }
       public CustomerSettings CustomerSettings { get; set; }
       public IEnumerable<UnitSettings> UnitsSettings { get; set; }
       public int CurrentUnit { get; set; }
       public ParameterRawData[] GetParameterRawData(IEnumerable<ParameterWithRange> parameterWithRanges) { return null; }
-      public UnitSettings GetUnitSettings(int id) { return null; }
+      public UnitSettings GetUnitSettings(int id) { return Unit; }
       public IEnumerable<ParameterWithRange> OpenUnitDefaultSettings(UnitSettings unit) { return null; }
       public void ReinitUnitsSettings() { }
     }

@@ -139,5 +139,27 @@ using Xunit;
 
       Assert.Equal(new[] { 1500u, 1600u, 1700u }, new[] { ParameterNames.prmPPM1Unit, ParameterNames.prmPPM2Unit, ParameterNames.prmPPM3Unit }.Select(_session.Get));
     }
+
+    [Fact]
+    public void AutoSetpointBoardCo2LevelIsShownAndSavedUnchanged()
+    {
+      // Firmware 0x260 and later: the board holds the VOC High and the CO2 Medium column.
+      Hold(0x261, ParameterNames.FirmwareVer);
+      Hold(0, ParameterNames.RhSetpoint, ParameterNames.RHSetpointSummer, ParameterNames.prmDemandTempControllerEnable, ParameterNames.prmDemandTempControllerPBand);
+      Hold(500, ParameterNames.prmPPM1Unit);
+      Hold(600, ParameterNames.prmPPM2Unit);
+      Hold(700, ParameterNames.prmPPM3Unit);
+      Hold(900, ParameterNames.prmPPM1External);
+      Hold(1000, ParameterNames.prmPPM2External);
+      Hold(1100, ParameterNames.prmPPM3External);
+      var page = new AutoSetpointSettingsViewModel();
+      page.SetDepending(_session.DataManager);
+      Load();
+
+      Save(page.GetRtdbData());
+
+      Assert.Equal(VocSetPointKind.Medium, page.CO2.Selected.Value);
+      Assert.Equal(new[] { 900u, 1000u, 1100u }, new[] { ParameterNames.prmPPM1External, ParameterNames.prmPPM2External, ParameterNames.prmPPM3External }.Select(_session.Get));
+    }
   }
 }

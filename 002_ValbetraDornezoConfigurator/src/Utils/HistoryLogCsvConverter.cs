@@ -233,9 +233,9 @@ namespace Valbetra.Dornezo.Configurator.Utils
                                 result.AppendFormat("{0}\t", entry.RamIdxT4.Value);
                                 break;
                             case 5:
-                                // Trends 5 and 6 swap fans by switch position: PositionA gives
-                                // Taho1 then Taho2, and PositionB gives the reverse.
-                                if (stateab == SwicthAorBState.PositionA)
+                                // Trends 5 and 6 swap fans by switch position: PositionB gives
+                                // Taho2 then Taho1, and every other state the reverse.
+                                if (stateab != SwicthAorBState.PositionB)
                                 {
                                     result.AppendFormat("{0}\t", entry.HALTaho1.Value);
                                 }
@@ -245,7 +245,7 @@ namespace Valbetra.Dornezo.Configurator.Utils
                                 }
                                 break;
                             case 6:
-                                if (stateab == SwicthAorBState.PositionA)
+                                if (stateab != SwicthAorBState.PositionB)
                                 {
                                     result.AppendFormat("{0}\t", entry.HALTaho2.Value);
                                 }

@@ -630,16 +630,17 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             sp.Changed += () =>
             {
                 // The External parameters fill the CO2 column, and the Unit parameters fill the
-                // VOC column.
+                // VOC column. The lists show the board's levels without raising Changed, which
+                // would replace the columns just read.
                 _currentSetpointStateCo2.Co2.Ppm1 = sp.PPM1External;
                 _currentSetpointStateCo2.Co2.Ppm2 = sp.PPM2External;
                 _currentSetpointStateCo2.Co2.Ppm3 = sp.PPM3External;
                 _currentSetpointState.Voc.Ppm1 = sp.PPM1Unit;
                 _currentSetpointState.Voc.Ppm2 = sp.PPM2Unit;
                 _currentSetpointState.Voc.Ppm3 = sp.PPM3Unit;
-                Voc.SetSelected(GetSetPoint(_currentSetpointState));
+                Voc.SetSelectedWithoutNotify(GetSetPoint(_currentSetpointState));
                 Userdefined = GetUserSetPointCO2(_currentSetpointStateCo2);
-                CO2.SetSelected(GetSetPointCO2(_currentSetpointStateCo2));
+                CO2.SetSelectedWithoutNotify(GetSetPointCO2(_currentSetpointStateCo2));
                 // RVoc and RCO2 get the kind cast to int, and GetTableColumnR and
                 // GetTableColumnCO2R read 0, 1 and 2 back as Low, Medium and High. The two only
                 // agree while VocSetpointKind keeps that numbering. A value of -1 means that no

@@ -394,7 +394,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             }
             else
             {
-                if (_state != States.Ready && bbls != BoardBusinessLogicStates.Servoflow)
+                if (_state == States.Run && bbls != BoardBusinessLogicStates.Servoflow)
                 {
                     StopCalibration();
                 }

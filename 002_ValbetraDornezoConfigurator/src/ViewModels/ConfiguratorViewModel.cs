@@ -61,6 +61,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             ManualCalibrationViewModel.IsVisible = true;
             CalibrationViewModel.IsVisible = false;
             this.BoardInfoViewModal.UpdateChanged += UpdateChanged;
+            SoftwareUpgradeViewModel.UpdateChanged += UpdateChanged;
             SoftwareUpgradeViewModel.Dispatcher = Dispatcher;
         }
 
@@ -158,8 +159,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         public IBoardInfoViewModal BoardInfoViewModal { get; }
 
         /// <summary>
-        /// A board info update sets the top-most flag and always leaves factory reset mode. The
-        /// step 1 and step 2 flags are not changed here.
+        /// A board info or firmware update sets the top-most flag and always leaves factory reset
+        /// mode. The step 1 and step 2 flags are not changed here.
         /// </summary>
         private void UpdateChanged(bool state)
         {
