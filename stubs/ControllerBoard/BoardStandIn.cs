@@ -15,7 +15,7 @@ namespace ControllerBoard
   /// malformed request "illegal data value" (3). A frame with a bad CRC or for another slave
   /// address gets no answer, like a real slave: Send returns an empty array, which the parsers
   /// report as IsException (a serial transport would throw a timeout instead, which
-  /// LogReader would resend forever).
+  /// LogReader resends up to five times).
   /// Registers are plain 16-bit values; what a register means is the caller's business.
   /// Send may run on the communicator's thread while a test sets registers, so both lock.
   /// </summary>

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Threading;
 using ControllerBoard;
+using Ektos.Communication.Core;
 using Valbetra.Dornezo.Configurator.DeviceLogsManager;
 using Valbetra.Dornezo.Configurator.Models;
 using Valbetra.Dornezo.Configurator.Utils;
@@ -139,6 +140,48 @@ using Xunit;
       Assert.Equal(time, calibrationEntry.TimeStamp);
       Assert.Equal(1450, calibrationEntry.InletSpeed);
       Assert.Equal(1320, calibrationEntry.ExhaustSpeed);
+    }
+
+    // The board's file reads time out, as a serial transport's do when no reply comes.
+    class FileReadsTimeOut : ITransport
+    {
+      readonly BoardStandIn _board;
+
+      public FileReadsTimeOut(BoardStandIn board)
+      {
+        _board = board;
+      }
+
+      public bool IsConnected => true;
+
+      public void Connect()
+      {
+      }
+
+      public byte[] Send(byte[] request)
+      {
+        if (request[1] == 0x14)
+        {
+          throw new TimeoutException();
+        }
+        return _board.Send(request);
+      }
+    }
+
+    [Fact]
+    public void ALogReadThatTimesOutEndsWithoutALog()
+    {
+      var communicator = new BoardCommunicator(new FileReadsTimeOut(_board), 1, BoardSession.Dispatcher);
+      var raised = false;
+      IAlarmStorage storage = null;
+      communicator.AlarmLogReaded += (s, e) => { raised = true; storage = e.Storage; };
+
+      communicator.LoadLog(LogKind.Alarm);
+      communicator.DoWork();
+
+      WaitFor(() => raised);
+      Assert.Null(storage);
+      communicator.EndWork();
     }
   }
 }

@@ -162,6 +162,16 @@ namespace Valbetra.Dornezo.Configurator.DeviceLogsManager
                                             {
                                                 Logger.Warn("Response x14 not correct!", e);
                                             }
+                                    else
+                                    {
+                                        isOk = false;
+                                        fileAborted = true;
+                                    }
+                                }
+                                else
+                                {
+                                    isOk = false;
+                                    fileAborted = true;
                                 }
                             }
                             else
@@ -175,8 +185,11 @@ namespace Valbetra.Dornezo.Configurator.DeviceLogsManager
                             Logger.Warn(
                                 $"Crash during read! errorCount : {readAttempts}{e.Message}",
                                 e);
-                            // A thrown error sends the same block again.
-                            continue;
+                            // A thrown error sends the same block again, up to the same resend limit.
+                            if (++readAttempts <= 5)
+                                continue;
+                            isOk = false;
+                            fileAborted = true;
                         }
                         break;
                     }
