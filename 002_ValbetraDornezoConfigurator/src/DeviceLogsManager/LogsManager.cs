@@ -202,7 +202,8 @@ namespace Valbetra.Dornezo.Configurator.DeviceLogsManager
         {
             // Disposing first stops the long timer period from ever invoking this callback a
             // second time.
-            timer.Dispose();
+            var t = timer;
+            if (t != null) t.Dispose();
 
             AlarmStorage logData;
             if (isReading)
@@ -233,7 +234,8 @@ namespace Valbetra.Dornezo.Configurator.DeviceLogsManager
         {
             // Disposing first stops the long timer period from ever invoking this callback a
             // second time.
-            timer.Dispose();
+            var t = timer;
+            if (t != null) t.Dispose();
 
             CalibrationStorage logData;
             if (isReading)
@@ -260,7 +262,8 @@ namespace Valbetra.Dornezo.Configurator.DeviceLogsManager
         {
             // Disposing first stops the long timer period from ever invoking this callback a
             // second time.
-            timer.Dispose();
+            var t = timer;
+            if (t != null) t.Dispose();
 
             HistoryStorage logData;
             if (isReading)
