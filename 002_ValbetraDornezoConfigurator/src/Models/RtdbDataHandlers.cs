@@ -104,7 +104,7 @@ namespace Valbetra.Dornezo.Configurator.Models {
         private readonly UIntRtdbRow _filterTime;
 
         public FilterRtdbDataHandler(UIntRtdbRow filterPeriod, UIntRtdbRow filterTime,
-            UIntRtdbRow filterDirtinessDegree, UIntRtdbRow filterAlarm) : base(new IRtdbRow[]{filterPeriod, filterTime})
+            UIntRtdbRow filterDirtinessDegree, UIntRtdbRow filterAlarm) : base(new IRtdbRow[]{filterPeriod, filterTime, filterDirtinessDegree, filterAlarm})
         {
             _filterPeriod = filterPeriod;
             _filterTime = filterTime;
@@ -137,7 +137,7 @@ namespace Valbetra.Dornezo.Configurator.Models {
         }
 
         /// <summary>
-        /// Only period and time are handed to the base, yet all four rows are read here on each
+        /// All four rows are handed to the base and all four are read here on each
         /// call. The cast accepts any number, including ones with no named PollutionLevels member.
         /// </summary>
         protected override void OnChanged(IRtdbRow sender) {
