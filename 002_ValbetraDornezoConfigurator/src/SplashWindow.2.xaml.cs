@@ -133,6 +133,7 @@ namespace Valbetra.Dornezo.Configurator
                         string uiCulture = (string)newItem.Tag;
                         // The culture is switched before the prompt, so the prompt's resource
                         // strings appear in the newly picked language.
+                        CultureInfo previousCulture = Thread.CurrentThread.CurrentUICulture;
                         Thread.CurrentThread.CurrentUICulture = new CultureInfo(uiCulture);
                         MessageBoxResult result = CustomMessageBox.Show(Properties.Resources.Main_RestartApplicationMessage, Properties.Resources.Main_RestartApplicationMessageTitle, MessageBoxButton.OKCancel, MessageBoxImage.Asterisk);
                         if (result == MessageBoxResult.Cancel)
@@ -140,8 +141,7 @@ namespace Valbetra.Dornezo.Configurator
                             // On Cancel, the selection and the thread culture are put back, and
                             // nothing is saved.
                             this.SplashLanguageComboBox.SelectedItem = this.currItem;
-                            uiCulture = (string)this.currItem.Tag;
-                            Thread.CurrentThread.CurrentUICulture = new CultureInfo(uiCulture);
+                            Thread.CurrentThread.CurrentUICulture = this.currItem != null ? new CultureInfo((string)this.currItem.Tag) : previousCulture;
                         }
                         else
                         {
