@@ -63,17 +63,18 @@ using Xunit;
     }
 
     [Fact]
-    public void ImportKeepsEmptyOrUnknownFieldsOutAndRefusesARowWithoutRaw()
+    public void ImportKeepsUnknownFieldsOutAndRefusesARowWithoutARawNumber()
     {
       var handler = new XmlRtdbHandler();
-      var rows = XDocument.Parse("<rtdb rtdbId=\"x\"><row parameter=\"FANStep1Setting\" raw=\"\" overMin=\"10\" overMax=\"90\"/><row parameter=\"NoSuchParameter\" raw=\"5\"/></rtdb>");
+      var rows = XDocument.Parse("<rtdb rtdbId=\"x\"><row parameter=\"FANStep1Setting\" raw=\"7\" overMin=\"10\" overMax=\"90\"/><row parameter=\"NoSuchParameter\" raw=\"5\"/></rtdb>");
 
       var imported = handler.Import(rows);
 
       Assert.Equal(0, imported.RtdbId);
-      Assert.Equal(0u, imported.Data.Single().Data.RawValue);
+      Assert.Equal(7u, imported.Data.Single().Data.RawValue);
       Assert.Equal("90", imported.Ranges.Single().Max);
       Assert.Throws<DornezoException>(() => handler.Import(XDocument.Parse("<rtdb><row parameter=\"FANStep1Setting\"/></rtdb>")));
+      Assert.Throws<DornezoException>(() => handler.Import(XDocument.Parse("<rtdb><row parameter=\"FANStep1Setting\" raw=\"\"/></rtdb>")));
       Assert.Throws<DornezoException>(() => handler.Import(XDocument.Parse("<table/>")));
     }
   }

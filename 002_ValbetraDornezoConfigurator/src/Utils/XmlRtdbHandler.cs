@@ -150,8 +150,7 @@ namespace Valbetra.Dornezo.Configurator.Utils
                         ParameterNames pName = (ParameterNames)Enum.Parse(typeof(ParameterNames), parameterAttrib.Value);
                         String str = rawAttrib.Value;
                         uint rawValue = 0;
-                        // A bad raw value is only logged, and the row is still added with raw
-                        // value 0.
+                        // A bad raw value is logged and aborts the whole import.
                         try
                         {
                             rawValue = uint.Parse(str); ;
@@ -159,6 +158,7 @@ namespace Valbetra.Dornezo.Configurator.Utils
                         catch (Exception ex)
                         {
                             LogManager.GetCurrentClassLogger().Fatal("Parameter in RTDB xml file not corrert. Parameter name: " + parameterAttrib.Value, ex);
+                            throw new DornezoException("Rtdb xml file parse error, raw value not correct. Parameter name: " + parameterAttrib.Value);
                         }
                         // A range is kept only when both bounds are present. The bounds are stored
                         // as the attribute text, without checks.
@@ -171,6 +171,10 @@ namespace Valbetra.Dornezo.Configurator.Utils
                         }
                         // Duplicate parameter rows are all kept.
                         ret.Add(new ParameterRawData(pName, new RawData(rawValue)));
+                    }
+                    catch (DornezoException)
+                    {
+                        throw;
                     }
                     catch (Exception ex)
                     {
@@ -231,7 +235,7 @@ namespace Valbetra.Dornezo.Configurator.Utils
                         ParameterNames pName = (ParameterNames)Enum.Parse(typeof(ParameterNames), parameterAttrib.Value);
                         String str = rawAttrib.Value;
                         uint rawValue = 0;
-                        // An unparseable raw value is logged and the row is kept with raw value 0.
+                        // An unparseable raw value is logged and aborts the import.
                         try
                         {
                             rawValue = uint.Parse(str); ;
@@ -239,6 +243,7 @@ namespace Valbetra.Dornezo.Configurator.Utils
                         catch (Exception ex)
                         {
                             LogManager.GetCurrentClassLogger().Fatal("Parameter in RTDB xml file not corrert. Parameter name: " + parameterAttrib.Value, ex);
+                            throw new DornezoException("Rtdb xml file parse error, raw value not correct. Parameter name: " + parameterAttrib.Value);
                         }
                         // Both bounds are needed for a range; they are kept as text.
                         if (minAttrib!= null && maxAttrib != null)
@@ -249,6 +254,10 @@ namespace Valbetra.Dornezo.Configurator.Utils
                             ranges.Add(range);
                         }
                         ret.Add(new ParameterRawData(pName, new RawData(rawValue)));
+                    }
+                    catch (DornezoException)
+                    {
+                        throw;
                     }
                     catch (Exception ex)
                     {
