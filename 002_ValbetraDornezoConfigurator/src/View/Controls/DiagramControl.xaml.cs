@@ -50,6 +50,11 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
 
         private void DiagramControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            DiagramViewModel oldVm = e.OldValue as DiagramViewModel;
+            if (oldVm != null)
+            {
+                oldVm.PropertyChanged -= DiagramVm_PropertyChanged;
+            }
             diagramVm = this.DataContext as DiagramViewModel;
             if (diagramVm != null)
             {
