@@ -30,6 +30,17 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
         /// </summary>
         private void FireDamperTestControlDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            var oldViewModel = e.OldValue as FireDamperTestViewModel;
+            if (oldViewModel != null)
+            {
+                oldViewModel.Stepped -= Stepped;
+            }
+
+            if (this.ViewModel == null)
+            {
+                return;
+            }
+
             this.ViewModel.Stepped += Stepped;
 
             Stepped();
