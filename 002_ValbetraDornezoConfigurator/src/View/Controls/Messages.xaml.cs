@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Windows;
 
 namespace Valbetra.Dornezo.Configurator.View.Controls
@@ -27,6 +28,15 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
                 Hide();
             }
         }
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            base.OnClosing(e);
+            if (isShow)
+            {
+                e.Cancel = true;
+                Hide();
+            }
+        }
         public void Message(string Title,string message)
         {
             this.Title = Title;
@@ -41,6 +51,7 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
                 isShow = true;
                 // Blocks the caller until the dialog ends.
                 ShowDialog();
+                isShow = false;
             }
         }
     }
