@@ -188,6 +188,11 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
             object sender,
             DependencyPropertyChangedEventArgs e)
         {
+            if (ViewModel == null)
+            {
+                return;
+            }
+
             foreach (var child in charData.Children)
             {
                 var c1DataSeries = child;
@@ -198,8 +203,10 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
                 svm.View = c1DataSeries;
                 c1DataSeries.MouseLeave += child_MouseLeave;
                 c1DataSeries.MouseEnter += child_MouseEnter;
+                c1DataSeries.MouseUp -= ChildMouseUp;
                 c1DataSeries.MouseUp += ChildMouseUp;
                 ViewUnSel(c1DataSeries);
+                svm.SelectChanged -= SvmSelectChanged;
                 svm.SelectChanged += SvmSelectChanged;
                 c1DataSeries.Visibility = Visibility.Hidden;
             }
@@ -213,8 +220,10 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
                 svm.View = c1DataSeries;
                 c1DataSeries.MouseLeave += child_MouseLeave;
                 c1DataSeries.MouseEnter += child_MouseEnter;
+                c1DataSeries.MouseUp -= ChildMouseUp;
                 c1DataSeries.MouseUp += ChildMouseUp;
                 ViewUnSel(c1DataSeries);
+                svm.SelectChanged -= SvmSelectChanged;
                 svm.SelectChanged += SvmSelectChanged;
                 c1DataSeries.Visibility = Visibility.Hidden;
             }
