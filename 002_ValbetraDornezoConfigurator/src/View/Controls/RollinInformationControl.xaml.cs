@@ -126,7 +126,7 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
             if (this.ItemSource?.Count > 0)
             {
                 var lst = new System.Collections.Generic.List<string>();
-                for (int i = 1; i < this.ItemSource.Count; i++)
+                for (int i = 0; i < this.ItemSource.Count; i++)
                 {
                     var info = AlarmLogViewModel.GetNameAndDescript(this.ItemSource[i]);
 
