@@ -278,7 +278,7 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
         /// </summary>
         private void MainworkerRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (ResultUpadte)
+            if (ResultUpadte && e.Error == null)
             {
                 MessageBox.Show(ResourcesUniq.UpdateFW_UpdateOK, ResourcesUniq.UpdateFW_Title);
             }
