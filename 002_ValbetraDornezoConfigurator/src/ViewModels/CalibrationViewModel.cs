@@ -482,6 +482,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             this.IsPerforming = false;
             FansStatus.ChangeCalibrationStatus(false);
             RaisePropertyChanged("IsPerforming");
+            RaisePropertyChanged("ProgressValue");
         }
 
         /// <summary>
