@@ -103,6 +103,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                 pageCount = 0;
             }
 
+            int previousMaximum = maximum;
             maximum = pageCount;
 
             if (this.value > maximum)
@@ -112,7 +113,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 
             // If the view sat on the previous last page and a new page appeared, it follows to the
             // new end, so appended data stays in view.
-            if (this.value == maximum - 1)
+            if (this.value == previousMaximum && maximum == previousMaximum + 1)
             {
                 this.value = maximum;
             }
