@@ -105,5 +105,21 @@ using Xunit;
       Assert.Equal(5, rows.Length);
       Assert.All(rows, row => Assert.InRange(row.RamIdxT1, 15, 25));
     }
+
+    [Fact]
+    public void TheChartStaysOnThePageShownUntilANewLastPageAppears()
+    {
+      // ChartViewModel updates the scroll bar on every sample it adds, 20 samples a page.
+      var scroll = new ChartScrollViewModel();
+      scroll.Update(41);
+      scroll.Value = 1;
+
+      scroll.Update(42);
+      Assert.Equal(1, scroll.Value);
+      scroll.Value = 2;
+      scroll.Update(61);
+
+      Assert.Equal(3, scroll.Value);
+    }
   }
 }

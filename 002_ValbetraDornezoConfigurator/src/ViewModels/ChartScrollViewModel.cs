@@ -73,11 +73,12 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
          if (result < 0)
             result = 0;
 
+         var previousMaximum = Maximum;
          Maximum = result;
          if (value > Maximum)
             value = Maximum;
          // When Maximum grows by one, a position on the old last page moves to the new last page.
-         if (value == Maximum - 1)
+         if (value == previousMaximum && Maximum == previousMaximum + 1)
             value = Maximum;
          if (value < Minimum)
             value = Minimum;
