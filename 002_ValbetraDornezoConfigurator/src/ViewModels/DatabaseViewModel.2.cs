@@ -278,8 +278,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 						    float fMin;
 
 						    var fVal = (float) (float.TryParse(p.Editor, out fEdit) ? fEdit : 0);
-						    var fMaxOut = (float) (float.TryParse(p.Range.Max.Replace('.', ','), out fMax) ? fMax : 0);
-						    var fMinOut = (float) (float.TryParse(p.Range.Min.Replace('.', ','), out fMin) ? fMin : 0);
+						    var fMaxOut = (float) (float.TryParse(p.Range.Max.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out fMax) ? fMax : 0);
+						    var fMinOut = (float) (float.TryParse(p.Range.Min.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out fMin) ? fMin : 0);
 
 						    if (fVal > fMaxOut)
 						    {
