@@ -126,9 +126,9 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                     FirmwareVersion = dataManager.FirmwareVer.Value;
                     IsVersion269 = FirmwareVersion <= Version269;
                     IsVersion277 = FirmwareVersion >= Version277;
-                    // These assign fields directly, so no change notification is raised here.
-                    isVersion296 = FirmwareVersion > Version296;
-                    isVersion300 = FirmwareVersion >= Version300;
+                    // These go through the properties, so bound views are notified of the change.
+                    IsVersion296 = FirmwareVersion > Version296;
+                    IsVersion300 = FirmwareVersion >= Version300;
                     var di1Item = new ObservableCollection<Di1ItemViewModel>(di1.CollectionItems);
                     var di2Item = new ObservableCollection<Di2ItemViewModel>(di2.CollectionItems);
                     // With 12 items, four removals at index 8 drop Kitchen1, Kitchen2,
