@@ -103,5 +103,23 @@ using Xunit;
 
       Assert.Equal(new[] { "FANStep2Setting=55" }, imported.Select(p => p.Name + "=" + p.Data.RawValue).ToArray());
     }
+
+    [Fact]
+    public void ExternalOverrideListsFollowASecondFirmwareVersion()
+    {
+      // Connecting to another unit: up to 0x245 the lists hold 8 inputs, from 0x300 all 12.
+      var rtdb = new RealTimeDataBase(new RtdbConstStorage());
+      var dataManager = new DataManager(rtdb);
+      dataManager.Init();
+      var page = new ExternalOverrideSettingsViewModel();
+      page.SetDepending(dataManager);
+
+      rtdb.SetNewData(new ParameterRawData(ParameterNames.FirmwareVer, 0x245u.ToRaw()));
+      Assert.Equal(8, page.DI1.CollectionItems.Count);
+      rtdb.SetNewData(new ParameterRawData(ParameterNames.FirmwareVer, 0x300u.ToRaw()));
+
+      Assert.Equal(12, page.DI1.CollectionItems.Count);
+      Assert.Equal(12, page.DI2.CollectionItems.Count);
+    }
   }
 }

@@ -19,6 +19,16 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 		private readonly ISystemSettings systemSettings;
 
 		/// <summary>
+		/// Полный список элементов DI1 из конструктора менеджера.
+		/// </summary>
+		private readonly List<Di1ItemViewModel> allDi1Items;
+
+		/// <summary>
+		/// Полный список элементов DI2 из конструктора менеджера.
+		/// </summary>
+		private readonly List<Di2ItemViewModel> allDi2Items;
+
+		/// <summary>
 		/// Признак старой версии прошивки.
 		/// </summary>
 		private bool isOldVersion = true;
@@ -58,6 +68,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 
 			this.DI1 = new Di1ViewModelManager();
 			this.DI2 = new Di2ViewModelManager();
+			this.allDi1Items = new List<Di1ItemViewModel>(this.DI1.CollectionItems);
+			this.allDi2Items = new List<Di2ItemViewModel>(this.DI2.CollectionItems);
 		}
 
         /// <summary>
@@ -227,10 +239,10 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 					// narrow them to one.
 					this.IsVersion269 = this.FirmwareVersion <= Version269;
 					this.IsVersion277 = this.FirmwareVersion >= Version277;
-					this.isVersion296 = this.FirmwareVersion > Version296;
-					this.isVersion300 = this.FirmwareVersion >= Version300;
-					var items = new ObservableCollection<Di1ItemViewModel>(this.DI1.CollectionItems);
-					var items2 = new ObservableCollection<Di2ItemViewModel>(this.DI2.CollectionItems);
+					this.IsVersion296 = this.FirmwareVersion > Version296;
+					this.IsVersion300 = this.FirmwareVersion >= Version300;
+					var items = new ObservableCollection<Di1ItemViewModel>(this.allDi1Items);
+					var items2 = new ObservableCollection<Di2ItemViewModel>(this.allDi2Items);
 					// Removing at 8 four times drops Kitchen1, Kitchen2, Userdefined1 and
 					// Userdefined2 from the twelve-item order, leaving 8 items. These indices
 					// assume the full list built by the manager constructors.
