@@ -287,7 +287,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             // Old-version units ignore the received speed for the Dh15 parameters and use fixed
             // ratios. The 277 version does the same except for SupVF, which takes the received
             // byte. IsOldVersion is checked first, so it wins when both flags are set.
-            if (IsOldVersion)
+            if (IsOldVersion && IsDh15Parameter())
             {
                 if (pn == ParameterNames.DEFINE_Value_Name_Dh15FanSpeedSupVF)
                     SpeedRatio = 49;
@@ -301,7 +301,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                     SpeedRatio = 130;
             }
             else
-            if (Is277Version)
+            if (Is277Version && IsDh15Parameter())
             {
                 if (pn == ParameterNames.DEFINE_Value_Name_Dh15FanSpeedSupVF)
                     SpeedRatio = (byte)speedRatio;
@@ -335,6 +335,20 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             UpadteMaxMin();
             RaisePropertyChanged("MaxSpeedRatio");
             RaisePropertyChanged("MinSpeedRatio");
+        }
+
+        private bool IsDh15Parameter()
+        {
+            switch (pn)
+            {
+                case ParameterNames.DEFINE_Value_Name_Dh15FanSpeedSupVF:
+                case ParameterNames.DEFINE_Value_Name_Dh15FanSpeedExVMax:
+                case ParameterNames.DEFINE_Value_Name_Dh15FanSpeedSupVMin:
+                case ParameterNames.DEFINE_Value_Name_Dh15FanSpeedSupVMax:
+                case ParameterNames.DEFINE_Value_Name_Dh15FanSpeedExVMin:
+                    return true;
+            }
+            return false;
         }
 
         /// <summary>
