@@ -234,9 +234,10 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                     case ParameterNames.DemandSpeed0:
                     case ParameterNames.DemandSpeed1:
                     case ParameterNames.DemandSpeed2:
-                    case ParameterNames.FanCustomSpeed:
                         // The cap at 255 keeps the bound within the byte range of SpeedRatio.
                         return _maxspeedRatio4 < 255 ? _maxspeedRatio4 : (uint)255;
+                    case ParameterNames.FanCustomSpeed:
+                        return _maxspeedCustom;
                     default:
                         return 200;
                 }
