@@ -139,10 +139,14 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 		private void SetTimeOfTest(uint value)
 		{
 			// When TimeOfTest changes, its setter moves DateOfTest into January 2004, keeping the
-			// day of month, and DayOfTest on the next line is then read from that rewritten date.
-			DateOfTest = DateTimeConverter.UnixTimeStampToDateTime(value);
-			TimeOfTest = DateOfTest.TimeOfDay;
-			DayOfTest = (int)(DateOfTest.DayOfWeek);
+			// day of month, so DayOfTest is read from the received date instead.
+			var received = DateTimeConverter.UnixTimeStampToDateTime(value);
+			DateOfTest = received;
+			TimeOfTest = received.TimeOfDay;
+			DayOfTest = (int)(received.DayOfWeek);
+			// The setters skip unchanged values, so the date is also set here, in the first week of
+			// January 2004 that they use (1 January 2004 is a Thursday).
+			DateOfTest = new DateTime(2004, 1, 1 + ((int)received.DayOfWeek + 3) % 7) + received.TimeOfDay;
 		}
 
 		/// <summary>
