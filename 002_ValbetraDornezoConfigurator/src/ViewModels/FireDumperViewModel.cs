@@ -57,6 +57,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             enaFPC2 = true;
             enaFPC3 = true;
             enaFPC4 = true;
+            FPCValue = 0x01010101;
             // Monthly is the default. isFPCWeekTest stays false, so the two flags start out
             // opposite.
             isFPCMonthTest = true;
