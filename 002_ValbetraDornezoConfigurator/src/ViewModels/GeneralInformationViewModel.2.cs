@@ -78,6 +78,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             {
                 this.roles = value;
                 this.RaisePropertyChanged("Role");
+                this.RaisePropertyChanged("StringRole");
             }
         }
 
