@@ -452,7 +452,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 				{
 					FirmwareVersion = dataManager.FirmwareVer.Value;
 					IsVersion277 = FirmwareVersion >= Version277;
-                    isVersion296 = FirmwareVersion > Version296;
+                    isVersion296 = FirmwareVersion >= Version296;
                     isVersion300 = FirmwareVersion >= Version300;
                     IsOldVersion = FirmwareVersion <= Version277;
 
@@ -602,10 +602,11 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 
             dataManager.AutoSetbackTo.Changed += () =>
 			{
-                // Converts the 1-based raw value to a list index. Raw 5 becomes index 3 when no
-                // demand control is active, because the list then has five entries. Any other raw
-                // value, such as 5 with demand control, becomes raw minus 1, giving 4.
-                if ((dataManager.AutoSetbackTo.Value == 5) && (!DemandControllerEnable))
+                // Converts the 1-based raw value to a list index. Raw 5 becomes index 4 whether
+                // or not demand control is active, because Item5 stays at index 4 in both lists.
+                // Raw 6 becomes index 4 when demand control is off and the list has five entries.
+                // Any other raw value becomes raw minus 1.
+                if ((dataManager.AutoSetbackTo.Value == 6) && (!DemandControllerEnable))
                     AutoSetbackToIndex = dataManager.AutoSetbackTo.Value - 2;
                 else
                     AutoSetbackToIndex = dataManager.AutoSetbackTo.Value - 1;
@@ -868,10 +869,10 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                     new ParameterRawData(ParameterNames.FanSpeedMaxInDemandCO2, FANCO2Setting.GetParamData()),
                     new ParameterRawData(ParameterNames.FanSpeedMaxInDemandTemp, FANTemperatureSetting.GetParamData()),
 
-                    new ParameterRawData(ParameterNames.ExtractFanSpeedRatioExtract1, FANUserSetting1.SpeedRatioSupply.ToRaw()),
-                    new ParameterRawData(ParameterNames.ExtractFanSpeedRatioExtract2, FANUserSetting2.SpeedRatioSupply.ToRaw()),
-                    new ParameterRawData(ParameterNames.SupplyFanSpeedRatioExtract1, FANUserSetting1.SpeedRatioExtract.ToRaw()),
-                    new ParameterRawData(ParameterNames.SupplyFanSpeedRatioExtract2, FANUserSetting2.SpeedRatioExtract.ToRaw()),
+                    new ParameterRawData(ParameterNames.ExtractFanSpeedRatioExtract1, FANUserSetting1.SpeedRatioExtract.ToRaw()),
+                    new ParameterRawData(ParameterNames.ExtractFanSpeedRatioExtract2, FANUserSetting2.SpeedRatioExtract.ToRaw()),
+                    new ParameterRawData(ParameterNames.SupplyFanSpeedRatioExtract1, FANUserSetting1.SpeedRatioSupply.ToRaw()),
+                    new ParameterRawData(ParameterNames.SupplyFanSpeedRatioExtract2, FANUserSetting2.SpeedRatioSupply.ToRaw()),
 
                     new ParameterRawData(ParameterNames.AdaptiveCO2Value, 0.ToRaw()),
 
