@@ -334,7 +334,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                     // 300 over 296 over 277. A version equal to Version277 makes both IsVersion277
                     // and IsOldVersion true.
                     IsVersion277 = this.FirmwareVersion >= Version277;
-                    _isVersion296 = this.FirmwareVersion > Version296;
+                    _isVersion296 = this.FirmwareVersion >= Version296;
                     _isVersion300 = this.FirmwareVersion >= Version300;
                     IsOldVersion = this.FirmwareVersion <= Version277;
 
@@ -500,10 +500,10 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 
             dataManager.AutoSetbackTo.Changed += () =>
             {
-                // Firmware value 5 maps to index 3 when the sixth choice is absent, otherwise to
-                // index 4; every other value maps to value - 1. Writes send AutoSetbackToIndex +
+                // Firmware value 6 maps to index 4 when the sixth choice is absent, otherwise to
+                // index 5; every other value maps to value - 1. Writes send AutoSetbackToIndex +
                 // 1, which turns index 4 back into 5.
-                if (dataManager.AutoSetbackTo.Value == 5 && DemandControllerEnable == false)
+                if (dataManager.AutoSetbackTo.Value == 6 && DemandControllerEnable == false)
                     AutoSetbackToIndex = dataManager.AutoSetbackTo.Value - 2;
                 else
                  AutoSetbackToIndex = dataManager.AutoSetbackTo.Value - 1;
