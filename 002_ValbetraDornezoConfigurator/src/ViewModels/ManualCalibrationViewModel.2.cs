@@ -360,8 +360,9 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                 // for the same unit.
                 systemSettings.CurrentUnit = newBoardSystem;
 
-                currentTable = systemSettings.GetUnitSettings(newBoardSystem).SystemFlowPressureDropTable;
-                NewCalibration = systemSettings.GetUnitSettings(newBoardSystem).NewCalibration;
+                var unitSettings = systemSettings.GetUnitSettings(newBoardSystem);
+                currentTable = unitSettings != null ? unitSettings.SystemFlowPressureDropTable : null;
+                NewCalibration = unitSettings != null && unitSettings.NewCalibration;
                 AplyRule();
             }
         }
