@@ -8,6 +8,7 @@ using Unity;
 using Valbetra.Dornezo.Configurator;
 using Valbetra.Dornezo.Configurator.Models;
 using Valbetra.Dornezo.Configurator.Policy;
+using Valbetra.Dornezo.Configurator.Properties;
 using Valbetra.Dornezo.Configurator.Utils;
 using Valbetra.Dornezo.Configurator.ViewModels;
 using Valbetra.Dornezo.Core;
@@ -97,6 +98,18 @@ using Xunit;
 
       Assert.False(test.EnablePreheaterTest);
       Assert.Equal("The test is disabled above 25 °C.", test.WarningMessagePreheaterTest);
+    }
+
+    [Fact]
+    public void ManualCalibrationWarnsWhenTheBoardsSystemHasNoUnitSettings()
+    {
+      InstanceManager.Container.RegisterInstance<ISystemSettings>(new ViewModels2.SettingsPagesTests.Settings { Unit = null });
+      var calibration = new ManualCalibrationViewModel();
+      calibration.SetDepending(_session.DataManager);
+      _session.Set(ParameterNames.SystemID, (7u << 24).ToRaw());
+      Start();
+
+      BoardSession.WaitFor(() => calibration.InformationMessage == Resources.ManualCalib_WarningMessage);
     }
 
     [Fact]

@@ -568,8 +568,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             {
                 _currentBoardSystem = boardId;
                 _systemSettings.CurrentUnit = boardId;
-                _currentTable = _systemSettings.GetUnitSettings(boardId).SystemFlowPressureDropTable;
-                _newCalibration = _systemSettings.GetUnitSettings(boardId).NewCalibration;
+                _currentTable = _systemSettings.GetUnitSettings(boardId)?.SystemFlowPressureDropTable;
+                _newCalibration = _systemSettings.GetUnitSettings(boardId)?.NewCalibration ?? false;
                 AplyRule();
             }
         }
