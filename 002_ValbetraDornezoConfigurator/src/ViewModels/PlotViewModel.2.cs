@@ -495,9 +495,16 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                 var converter = new HistoryLogCsvConverter();
                 StringBuilder data = converter.Convert(storage, chartoffline);
 
-                using (var writer = new System.IO.StreamWriter(dialog.FileName))
+                try
                 {
-                    writer.Write(data);
+                    using (var writer = new System.IO.StreamWriter(dialog.FileName))
+                    {
+                        writer.Write(data);
+                    }
+                }
+                catch (Exception e)
+                {
+                    CustomMessageBox.Show(e.Message, Resources.ErrorMessageDialogTitel);
                 }
             }
         }
@@ -574,9 +581,9 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                         statistic.MaxEntryCount = storage.MaxCount;
                         ReloadViewLog();
                     }
-                    catch (Exception)
+                    catch (Exception e)
                     {
-
+                        CustomMessageBox.Show(e.Message, Resources.ErrorMessageDialogTitel);
                     }
                 }
                 RaisePropertyChanged("StrLastDate");
