@@ -230,19 +230,20 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                                     // file with none or several is skipped, and so is any file
                                     // that fails to read or parse, because the catch below is
                                     // empty.
-                                    versionatfile = m.Value.ToString().Substring(17);
+                                    var versionatthisfile = m.Value.ToString().Substring(17);
                                     // The version text loses its dot and is read as hexadecimal.
                                     // For example, "1.23" becomes 0x123, which is 291.
                                     // CurrentFWversion has to use the same encoding for the
                                     // comparison to mean anything.
-                                    var versionatfilenumber = UInt32.Parse(versionatfile.Replace(".", ""), System.Globalization.NumberStyles.HexNumber);
+                                    var versionatfilenumber = UInt32.Parse(versionatthisfile.Replace(".", ""), System.Globalization.NumberStyles.HexNumber);
                                     if (versionatfilenumber > maximumfilebinversion)
                                     {
                                         maximumfilebinversion = versionatfilenumber;
+                                        versionatfile = versionatthisfile;
                                     }
-                                    // This compares the highest version seen so far, not just this
-                                    // file's version, against the unit's version.
-                                    if (maximumfilebinversion > CurrentFWversion)
+                                    // The highest version seen so far is compared against the unit's
+                                    // version, and only the file that holds it is taken.
+                                    if (maximumfilebinversion > CurrentFWversion && versionatfilenumber == maximumfilebinversion)
                                     {
                                         newvesion = true;
                                         this.FWFilePath = fileName;
