@@ -711,6 +711,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         private void ClearUnits()
         {
             var rtdbInfo = GetInfoOfRTDB();
+            if (rtdbInfo == null)
+                return;
             var files = Directory.GetFiles(Path.Combine(GeneralPath, SystemSettingsFolder));
             foreach (var file in files)
             {
@@ -848,7 +850,13 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                 }
 
             }
-            await Task.WhenAll(downloadTasks);
+            try
+            {
+                await Task.WhenAll(downloadTasks);
+            }
+            catch (Exception)
+            {
+            }
 
             if (modules.Any(x => !x.Status))
             {
