@@ -70,9 +70,20 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             int errorCount = 0;
             var errorFiles = "";
             var curFile = "";
-            // This call sits outside the try, so a missing folder throws out of the constructor or
-            // ReinitUnitsSettings instead of being reported in the message box.
-            var repositoryFiles = Directory.GetFiles(repositoryPath, "*.xml");
+            // A folder that cannot be read is logged and reported in the message box, and no
+            // units are loaded.
+            string[] repositoryFiles;
+            try
+            {
+                repositoryFiles = Directory.GetFiles(repositoryPath, "*.xml");
+            }
+            catch (Exception ex)
+            {
+                var message = Resources.SystemSettings_WarningUnitSettingsMessage + ex.Message;
+                LogManager.GetCurrentClassLogger().Error(message, ex);
+                CustomMessageBox.Show(message, Resources.Database_ExportErrorMessageTitle, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+                return;
+            }
             var pattern = new Regex("(Unit_)");
 
             foreach (var fileName in repositoryFiles)
