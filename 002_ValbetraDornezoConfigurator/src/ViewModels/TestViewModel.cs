@@ -135,6 +135,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
       }
       
       this.testParts = testParts;
+      RaisePropertyChanged(nameof(TestParts));
 
       if (testParts.Count > 0)
       {
