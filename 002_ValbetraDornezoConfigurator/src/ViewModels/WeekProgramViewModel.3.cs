@@ -47,7 +47,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                 {
                     hp.IsCurrent = false;
                 }
-                else if (FindMatch(dof, dp.Kind) && hp.HourKind == h && !hp.IsCurrent)
+                else if (FindMatch(dof, dp.Kind) && hp.HourKind == h)
                 {
                     hp.IsCurrent = true;
                 }
