@@ -1,5 +1,7 @@
 namespace Configurator.Tests.MainTab
 {
+using System;
+using System.Linq;
 using Unity;
 using Valbetra.Dornezo.Configurator.Models;
 using Valbetra.Dornezo.Configurator.Policy;
@@ -35,6 +37,20 @@ using Xunit;
 
         BoardSession.WaitFor(() => session.Get(ParameterNames.ProgramCaller) == 4);
       }
+    }
+
+    [Fact]
+    public void TheCurrentHourOfTheWeekProgramStaysMarkedWhenTheBoardsTimeIsReadAgain()
+    {
+      // BoardInfoViewModal marks the board's hour on every read of its date and time.
+      var program = DayProgramCollection.CreateEmpty();
+      var week = new WeekProgramViewModel(WeekProgramNumbers.P1, "P1");
+      week.Update(program[DayOfWeek.Monday], program[DayOfWeek.Saturday]);
+
+      week.UpdateCurrentSelectionByTime(DayOfWeek.Monday, Hours.H7);
+      week.UpdateCurrentSelectionByTime(DayOfWeek.Monday, Hours.H7);
+
+      Assert.True(week.Workday.HourProgram.Single(h => h.HourKind == Hours.H7).IsCurrent);
     }
   }
 }

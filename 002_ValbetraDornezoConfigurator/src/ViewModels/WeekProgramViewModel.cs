@@ -47,7 +47,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 
                 // One kind can cover several days: WorkDay matches Monday to Friday, and
                 // WeekandDay matches Saturday and Sunday.
-                if (FindMatch(dof, dp.Kind) && hvm.HourKind == h && hvm.IsCurrent == false)
+                if (FindMatch(dof, dp.Kind) && hvm.HourKind == h)
                 {
                     hvm.IsCurrent = true;
                     continue;
