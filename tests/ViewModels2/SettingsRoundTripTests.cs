@@ -3,6 +3,7 @@ namespace Configurator.Tests.ViewModels2
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Valbetra.Dornezo;
 using Valbetra.Dornezo.Configurator.Models;
 using Valbetra.Dornezo.Configurator.Utils;
 using Valbetra.Dornezo.Configurator.ViewModels;
@@ -160,6 +161,28 @@ using Xunit;
 
       Assert.Equal(VocSetPointKind.Medium, page.CO2.Selected.Value);
       Assert.Equal(new[] { 900u, 1000u, 1100u }, new[] { ParameterNames.prmPPM1External, ParameterNames.prmPPM2External, ParameterNames.prmPPM3External }.Select(_session.Get));
+    }
+
+    [Fact]
+    public void FireDamperTestDayAndTimeTheBoardHoldsAreShownAndSavedUnchanged()
+    {
+      // Sunday 17 March 2024 10:00; the 17th of January 2004 is a Saturday.
+      var sunday = new DateTime(2024, 3, 17, 10, 0, 0);
+      Hold((uint)sunday.ConvertToUnixTimestamp(), ParameterNames.FPCMonthTime);
+      Hold(0x01000001, ParameterNames.FPC);
+      var page = new FireDumperViewModel();
+      page.SetDepending(_session.DataManager);
+      // Before the first load every damper is shown enabled, and a save sends them so.
+      Assert.Equal(0x01010101u, page.GetRtdbData().First(p => p.Name == ParameterNames.FPC).Data.RawValue);
+      Load();
+
+      Save(page.GetRtdbData());
+
+      var saved = DateTimeConverter.UnixTimeStampToDateTime(_session.Get(ParameterNames.FPCMonthTime));
+      Assert.Equal((int)DayOfWeek.Sunday, page.DayOfTest);
+      Assert.Equal(DayOfWeek.Sunday, saved.DayOfWeek);
+      Assert.Equal(sunday.TimeOfDay, saved.TimeOfDay);
+      Assert.Equal(0x01000001u, _session.Get(ParameterNames.FPC));
     }
   }
 }

@@ -629,12 +629,14 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         /// <param name="value"></param>
         private void SetTimeOfTest(uint value)
         {
-            DateOfTest = DateTimeConverter.UnixTimeStampToDateTime(value);
-            TimeOfTest = DateOfTest.TimeOfDay;
-            // Must come after TimeOfTest, because the DayOfTest setter rebuilds DateOfTest in
-            // January 2004 using TimeOfTest's time. Both setters do nothing when the value is
-            // unchanged.
-            DayOfTest = (int)DateOfTest.DayOfWeek;
+            var received = DateTimeConverter.UnixTimeStampToDateTime(value);
+            TimeOfTest = received.TimeOfDay;
+            // Read from the received date, because the TimeOfTest setter moves DateOfTest into
+            // January 2004 keeping only the day of month.
+            DayOfTest = (int)received.DayOfWeek;
+            // Both setters do nothing when the value is unchanged, so the date is also set here, in
+            // the first week of January 2004 that they use (1 January 2004 is a Thursday).
+            DateOfTest = new DateTime(2004, 1, 1 + ((int)received.DayOfWeek + 3) % 7) + received.TimeOfDay;
         }
 
     }
