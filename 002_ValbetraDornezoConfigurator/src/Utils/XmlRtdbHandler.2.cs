@@ -172,13 +172,13 @@ namespace Valbetra.Dornezo.Configurator.Utils
 						uint t = 0;
 						try
 						{
-							// An unparsable raw value is logged and the parameter is still
-							// imported with the value 0.
+							// An unparsable raw value is logged and aborts the import.
 							t = uint.Parse(rawValue);
 						}
 						catch (Exception ex)
 						{
 							LogManager.GetCurrentClassLogger().FatalException("Parameter in RTDB xml file not corrert. Parameter name: " + parAttr.Value, ex);
+							throw new DornezoException("Rtdb xml file parse error, raw value not correct. Parameter name: " + parAttr.Value);
 						}
 						//------------------------------------------------------
 						if (minAttr != null && maxAttr != null)
@@ -195,6 +195,10 @@ namespace Valbetra.Dornezo.Configurator.Utils
 						//------------------------------------------------------
 						tmpData.Add(new ParameterRawData(pn, new RawData(t)));
 						//------------------------------------------------------
+					}
+					catch (DornezoException)
+					{
+						throw;
 					}
 					catch (Exception ex)
 					{
