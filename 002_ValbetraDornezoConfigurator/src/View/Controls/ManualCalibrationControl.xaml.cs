@@ -42,10 +42,17 @@ namespace Valbetra.Dornezo.Configurator.View.Controls {
             get { return DataContext as IManualCalibrationViewModel; }
         }
         /// <summary>
-        /// Assumes the new DataContext implements IManualCalibrationViewModel; otherwise ViewModel
-        /// is null here.
+        /// The old view model's handlers are removed. A new DataContext that is not an
+        /// IManualCalibrationViewModel, such as null, gets none.
         /// </summary>
         void ManualCalibrationControlDataContextChanged(object sender, DependencyPropertyChangedEventArgs e) {
+            var oldViewModel = e.OldValue as IManualCalibrationViewModel;
+            if (oldViewModel != null) {
+                oldViewModel.Stepped -= Stepped;
+                oldViewModel.InitHadler -= ViewModelInitHadler;
+            }
+            if (ViewModel == null)
+                return;
             ViewModel.Stepped += Stepped;
             // The airflow controls need their view models before SetStepView calls SetSelected on
             // them.
