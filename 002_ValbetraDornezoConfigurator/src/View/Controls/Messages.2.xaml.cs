@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Windows;
 
 namespace Valbetra.Dornezo.Configurator.View.Controls
@@ -25,6 +26,17 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
                 lbMessage.Content = message;
                 isShow = true;
                 ShowDialog();
+                isShow = false;
+            }
+        }
+
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            base.OnClosing(e);
+            if (isShow)
+            {
+                e.Cancel = true;
+                Hide();
             }
         }
         
