@@ -95,7 +95,7 @@ namespace Valbetra.Dornezo.Configurator.View.Controls
         /// </summary>
         private void MainworkerRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (ResultUpadte)
+            if (ResultUpadte && e.Error == null)
             {
                 MessageBox.Show(Properties.Resources.UpdateFW_UpdateOK, Properties.Resources.UpdateFW_Title);
             }
