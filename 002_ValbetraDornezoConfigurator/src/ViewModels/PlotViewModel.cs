@@ -360,8 +360,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                 Statistic.EntryCount = _storage.Entries.Count();
                 if (Statistic.EntryCount > 0)
                 {
-                    // Any exception is swallowed. Statistic fields assigned before it keep their
-                    // new values, and the chart may hold only part of the entries.
+                    // Any exception is shown. Statistic fields assigned before it keep their new
+                    // values, and the chart may hold only part of the entries.
                     try
                     {
                         var firstEntry = _storage.Entries.First();
@@ -377,8 +377,9 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                         Statistic.MaxEntryCount = _storage.MaxCount;
                         ReloadViewLog();
                     }
-                    catch (Exception)
+                    catch (Exception exc)
                     {
+                        CustomMessageBox.Show(exc.Message, Resources.ErrorMessageDialogTitel);
                     }
                 }
                 RaisePropertyChanged("StrLastDate");
@@ -687,9 +688,16 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                     var converter = new HistoryLogCsvConverter();
                     var sb = converter.Convert(_storage, Chart);
 
-                    using (TextWriter tw = new StreamWriter(dlg.FileName))
+                    try
                     {
-                        tw.Write(sb);
+                        using (TextWriter tw = new StreamWriter(dlg.FileName))
+                        {
+                            tw.Write(sb);
+                        }
+                    }
+                    catch (Exception exc)
+                    {
+                        CustomMessageBox.Show(Resources.Plot_ErrorSaveFileMessage + exc.Message, Resources.ErrorMessageDialogTitel);
                     }
                 }
         }
