@@ -411,7 +411,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         }
 
         /// <summary>
-        /// Returns to Ready and clears the progress. Only IsPerforming is announced here.
+        /// Returns to Ready and clears the progress. IsPerforming and ProgressValue are announced here.
         /// </summary>
         private void StopCalibration()
         {
@@ -421,6 +421,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             this.IsPerforming = false;
             fansStatus.ChangeCalibrationStatus(false);
             RaisePropertyChanged("IsPerforming");
+            RaisePropertyChanged("ProgressValue");
         }
 
         private void TimerPush(int periodValue)
