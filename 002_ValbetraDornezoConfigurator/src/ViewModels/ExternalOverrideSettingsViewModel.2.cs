@@ -18,6 +18,9 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         private readonly ISystemSettings systemSettings;
         private readonly Di1ViewModelManager di1;
         private readonly Di2ViewModelManager di2;
+        // The full item lists from the managers' constructors; each firmware version trims a copy.
+        private readonly List<Di1ItemViewModel> allDi1;
+        private readonly List<Di2ItemViewModel> allDi2;
 		private int fireplacepresent;
         private bool isVersion269;
         private bool isVersion277;
@@ -36,6 +39,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             systemSettings = InstanceManager.Container.Resolve<ISystemSettings>();
             di1 = new Di1ViewModelManager();
             di2 = new Di2ViewModelManager();
+            allDi1 = new List<Di1ItemViewModel>(di1.CollectionItems);
+            allDi2 = new List<Di2ItemViewModel>(di2.CollectionItems);
         }
       
         /// <summary>
@@ -129,8 +134,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                     // These go through the properties, so bound views are notified of the change.
                     IsVersion296 = FirmwareVersion > Version296;
                     IsVersion300 = FirmwareVersion >= Version300;
-                    var di1Item = new ObservableCollection<Di1ItemViewModel>(di1.CollectionItems);
-                    var di2Item = new ObservableCollection<Di2ItemViewModel>(di2.CollectionItems);
+                    var di1Item = new ObservableCollection<Di1ItemViewModel>(allDi1);
+                    var di2Item = new ObservableCollection<Di2ItemViewModel>(allDi2);
                     // With 12 items, four removals at index 8 drop Kitchen1, Kitchen2,
                     // Userdefined1 and Userdefined2, leaving 8 items.
                     if (IsVersion269)
