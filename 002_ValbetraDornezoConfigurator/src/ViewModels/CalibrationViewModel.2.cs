@@ -292,11 +292,15 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                                             // read for the same unit.
                                             systemSettings.CurrentUnit = currentBoardSystem;
 
-                                           Row eaRow =  systemSettings.GetUnitSettings(currentBoardSystem).ConfigarationFlowTable;
+                                            // A system with no unit settings keeps the current limits.
+                                            var unit = systemSettings.GetUnitSettings(currentBoardSystem);
+                                            if (unit == null)
+                                                return;
+                                           Row eaRow =  unit.ConfigarationFlowTable;
                                            NormalFlowExMax = eaRow.Max;
                                            NormalFlowExMin = eaRow.Min;
                                            NormalFlowExVal = eaRow.Val;
-                                            RangeSettingViewModel imbalanceRsvm = systemSettings.GetUnitSettings(currentBoardSystem).SupplyFlowImbalance;
+                                            RangeSettingViewModel imbalanceRsvm = unit.SupplyFlowImbalance;
                                             SupFlotImbVal = imbalanceRsvm.Value;
                                             SupFlotImbMax = imbalanceRsvm.Maximum;
                                             SupFlotImbMin = imbalanceRsvm.Minimum;   

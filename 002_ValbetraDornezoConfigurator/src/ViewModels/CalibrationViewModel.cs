@@ -315,12 +315,16 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                     {
                         _currentBoardSystem = systemId.BoardSystems;
                         _systemSettings.CurrentUnit = _currentBoardSystem;
-                        var range = _systemSettings.GetUnitSettings(_currentBoardSystem).ConfigarationFlowTable;
+                        // A system with no unit settings keeps the current limits.
+                        var unit = _systemSettings.GetUnitSettings(_currentBoardSystem);
+                        if (unit == null)
+                            return;
+                        var range = unit.ConfigarationFlowTable;
                         NormalFlowExMax = range.Max;
                         NormalFlowExMin = range.Min;
                         NormalFlowExVal = range.Val;
 
-                        var svRange = _systemSettings.GetUnitSettings(_currentBoardSystem).SupplyFlowImbalance;
+                        var svRange = unit.SupplyFlowImbalance;
                         SupFlotImbVal = svRange.Value;
                         SupFlotImbMax = svRange.Maximum;
                         SupFlotImbMin = svRange.Minimum;

@@ -638,6 +638,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             if (systemSettings.CurrentUnit != value)
             {
                 UnitSettings dropping = systemSettings.GetUnitSettings(value);
+                // A system with no unit settings leaves the fireplace as it is.
+                if (dropping != null)
                  Fireplace.IsEnabled =dropping.EnaFirePlace;
             }
         }
