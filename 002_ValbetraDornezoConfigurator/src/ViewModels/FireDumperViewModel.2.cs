@@ -435,7 +435,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 			}
 		}
 
-		public UInt32 FPCValue;
+		public UInt32 FPCValue = 0x01010101;
 
 		private void LoadProgressChangedInformed(object sender, InformedEventArgs args)
 		{

@@ -57,6 +57,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             }
 
             this.testParts = list;
+            this.RaisePropertyChanged("TestParts");
             if (list.Count > 0)
             {
                 this.CurrentTestPart = this.testParts[0];
