@@ -464,7 +464,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                             var firmwareVersion = new Version(selectedRelease.Firmware_Version);
                             var currentFirmwareVersion = GetVersionOfFirmware();
                             var rtdbDate = DateTime.Parse(selectedRelease.RTDB_RevsionDate);
-                            rtdbInfo = GetInfoOfRTDB();
+                            // A Version.json that can't be read counts as no database version.
+                            rtdbInfo = GetInfoOfRTDB() ?? new InfoRtdb();
 
                             if ((firmwareVersion.CompareTo(currentFirmwareVersion) > 0) || (DateTime.Compare(rtdbDate.Date, rtdbInfo.RTDB_Date) > 0))
                             {
