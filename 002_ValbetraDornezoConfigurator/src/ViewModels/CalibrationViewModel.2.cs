@@ -292,11 +292,15 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
                                             // read for the same unit.
                                             systemSettings.CurrentUnit = currentBoardSystem;
 
-                                           Row eaRow =  systemSettings.GetUnitSettings(currentBoardSystem).ConfigarationFlowTable;
+                                            // A system with no unit settings keeps the current limits.
+                                            var unit = systemSettings.GetUnitSettings(currentBoardSystem);
+                                            if (unit == null)
+                                                return;
+                                           Row eaRow =  unit.ConfigarationFlowTable;
                                            NormalFlowExMax = eaRow.Max;
                                            NormalFlowExMin = eaRow.Min;
                                            NormalFlowExVal = eaRow.Val;
-                                            RangeSettingViewModel imbalanceRsvm = systemSettings.GetUnitSettings(currentBoardSystem).SupplyFlowImbalance;
+                                            RangeSettingViewModel imbalanceRsvm = unit.SupplyFlowImbalance;
                                             SupFlotImbVal = imbalanceRsvm.Value;
                                             SupFlotImbMax = imbalanceRsvm.Maximum;
                                             SupFlotImbMin = imbalanceRsvm.Minimum;   
@@ -411,7 +415,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         }
 
         /// <summary>
-        /// Returns to Ready and clears the progress. Only IsPerforming is announced here.
+        /// Returns to Ready and clears the progress. IsPerforming and ProgressValue are announced here.
         /// </summary>
         private void StopCalibration()
         {
@@ -421,6 +425,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             this.IsPerforming = false;
             fansStatus.ChangeCalibrationStatus(false);
             RaisePropertyChanged("IsPerforming");
+            RaisePropertyChanged("ProgressValue");
         }
 
         private void TimerPush(int periodValue)
