@@ -90,7 +90,7 @@ using Xunit;
     [Fact]
     public void PreheaterTestIsDisabledWithAWarningWhenT1IsAboveTheUnitsLimit()
     {
-      InstanceManager.Container.RegisterInstance<ISystemSettings>(new ViewModels2.SettingsPagesTests.Settings { Unit = new UnitSettings { PreheaterLimit = 25 } });
+      InstanceManager.Container.RegisterInstance<ISystemSettings>(new ViewModels.SettingsPagesTests.Settings { Unit = new UnitSettings { PreheaterLimit = 25 } });
       var test = new PreheatTestViewModel();
       test.SetDepending(_session.DataManager);
       _session.Set(ParameterNames.RamIdxT1, 30f.ToRaw());
@@ -103,7 +103,7 @@ using Xunit;
     [Fact]
     public void ManualCalibrationWarnsWhenTheBoardsSystemHasNoUnitSettings()
     {
-      InstanceManager.Container.RegisterInstance<ISystemSettings>(new ViewModels2.SettingsPagesTests.Settings { Unit = null });
+      InstanceManager.Container.RegisterInstance<ISystemSettings>(new ViewModels.SettingsPagesTests.Settings { Unit = null });
       var calibration = new ManualCalibrationViewModel();
       calibration.SetDepending(_session.DataManager);
       _session.Set(ParameterNames.SystemID, (7u << 24).ToRaw());

@@ -1,4 +1,4 @@
-namespace Configurator.Tests.ViewModels2
+namespace Configurator.Tests.ViewModels
 {
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-namespace Configurator.Tests.ViewModels2
+namespace Configurator.Tests.ViewModels
 {
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-namespace Configurator.Tests.ViewModels1
+namespace Configurator.Tests.ViewModels
 {
 using System;
 using System.IO;
