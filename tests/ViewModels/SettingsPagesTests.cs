@@ -107,16 +107,16 @@ using Xunit;
     [Fact]
     public void ExternalOverrideListsFollowASecondFirmwareVersion()
     {
-      // Connecting to another unit: up to 0x245 the lists hold 8 inputs, from 0x300 all 12.
+      // Connecting to another unit: up to Version269 the lists hold 8 inputs, from Version300 all 12.
       var rtdb = new RealTimeDataBase(new RtdbConstStorage());
       var dataManager = new DataManager(rtdb);
       dataManager.Init();
       var page = new ExternalOverrideSettingsViewModel();
       page.SetDepending(dataManager);
 
-      rtdb.SetNewData(new ParameterRawData(ParameterNames.FirmwareVer, 0x245u.ToRaw()));
+      rtdb.SetNewData(new ParameterRawData(ParameterNames.FirmwareVer, page.Version269.ToRaw()));
       Assert.Equal(8, page.DI1.CollectionItems.Count);
-      rtdb.SetNewData(new ParameterRawData(ParameterNames.FirmwareVer, 0x300u.ToRaw()));
+      rtdb.SetNewData(new ParameterRawData(ParameterNames.FirmwareVer, page.Version300.ToRaw()));
 
       Assert.Equal(12, page.DI1.CollectionItems.Count);
       Assert.Equal(12, page.DI2.CollectionItems.Count);
