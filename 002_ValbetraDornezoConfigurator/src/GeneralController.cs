@@ -193,9 +193,9 @@ namespace Valbetra.Dornezo.Configurator
                 (ex, sup) => _boardCmn.ParamsWrite(new[]
                     {
                         new ParameterRawData(ParameterNames.BenchCurrentEUTAirFlow,
-                            RtdbDataConverter.ToRaw((uint)sup)),
+                            RtdbDataConverter.ToRaw((uint)ex)),
                         new ParameterRawData(ParameterNames.BenchCurrentSUTAirFlow,
-                            RtdbDataConverter.ToRaw((uint)ex))
+                            RtdbDataConverter.ToRaw((uint)sup))
                     });
 
             _confVm.CalibrationViewModel.RequestWriteData += (n, s) => _boardCmn.ParamsWrite(new[]
