@@ -37,7 +37,7 @@ using Xunit;
       throw new FileNotFoundException(path);
     }
 
-    static XDocument Shipped(string name)
+    internal static XDocument Shipped(string name)
     {
       // SystemSettings reads CustomerSettings.xml from <exe>resource\systemSettings.
       return XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "resource", "systemSettings", name));

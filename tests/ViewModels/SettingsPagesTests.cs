@@ -88,6 +88,25 @@ using Xunit;
     }
 
     [Fact]
+    public void AutoSetpointResetAfterABoardReadGivesTheCustomersRhSetpointsBack()
+    {
+      // The customer settings shipped beside the program: RH setpoints 55, reset type 0.
+      var settings = (Settings)InstanceManager.Container.Resolve<ISystemSettings>();
+      settings.CustomerSettings = new XmlSettingsHandler().OpenCustomerSystemSettings(Start.StartDataTests.Shipped("CustomerSettings.xml"));
+      var rtdb = new RealTimeDataBase(new RtdbConstStorage());
+      var dataManager = new DataManager(rtdb);
+      dataManager.Init();
+      var page = new AutoSetpointSettingsViewModel();
+      page.SetDepending(dataManager);
+      rtdb.SetNewData(new ParameterRawData(ParameterNames.RhSetpoint, 60u.ToRaw()));
+      rtdb.SetNewData(new ParameterRawData(ParameterNames.RHSetpointSummer, 65u.ToRaw()));
+
+      page.OnReset();
+
+      Assert.Equal(new[] { 55.0, 55.0 }, new[] { page.Rh.Value, page.RhSummer.Value });
+    }
+
+    [Fact]
     public void InstallerExportHoldsTheCurrentValuesOfTheTemplatesWritableParametersAndImportsBack()
     {
       // Export: template -> writable list -> current values; import: file -> writable list.

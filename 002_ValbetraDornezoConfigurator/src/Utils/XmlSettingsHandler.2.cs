@@ -439,6 +439,7 @@ namespace Valbetra.Dornezo.Configurator.Utils
                 Minimum = double.Parse(setDemandElement.Attribute("min").Value.Replace(',', '.'), CultureInfo.InvariantCulture),
                 Maximum = double.Parse(setDemandElement.Attribute("max").Value.Replace(',', '.'), CultureInfo.InvariantCulture),
                 Value = double.Parse(setDemandElement.Attribute("val").Value.Replace(',', '.'), CultureInfo.InvariantCulture),
+                Default = double.Parse(setDemandElement.Attribute("val").Value.Replace(',', '.'), CultureInfo.InvariantCulture)
             };
             customerSettings.SetDemandSummer = new RangeSettingViewModel()
             {
@@ -446,6 +447,7 @@ namespace Valbetra.Dornezo.Configurator.Utils
                 Minimum = double.Parse(setDemandSummerElement.Attribute("min").Value.Replace(',', '.'), CultureInfo.InvariantCulture),
                 Maximum = double.Parse(setDemandSummerElement.Attribute("max").Value.Replace(',', '.'), CultureInfo.InvariantCulture),
                 Value = double.Parse(setDemandSummerElement.Attribute("val").Value.Replace(',', '.'), CultureInfo.InvariantCulture),
+                Default = double.Parse(setDemandSummerElement.Attribute("val").Value.Replace(',', '.'), CultureInfo.InvariantCulture)
             };
             //after heater
             XElement afterheaterSettings = root.Element("afterheater");

@@ -467,7 +467,8 @@ namespace Valbetra.Dornezo.Configurator.Utils
                 IsEnabled = bool.Parse(setDemandElement.Attribute("isEnable").Value),
                 Minimum = double.Parse(setDemandElement.Attribute("min").Value.Replace(',', '.'), NumberFormatInfo.InvariantInfo),
                 Maximum = double.Parse(setDemandElement.Attribute("max").Value.Replace(',', '.'), NumberFormatInfo.InvariantInfo),
-                Value = double.Parse(setDemandElement.Attribute("val").Value.Replace(',', '.'), NumberFormatInfo.InvariantInfo)
+                Value = double.Parse(setDemandElement.Attribute("val").Value.Replace(',', '.'), NumberFormatInfo.InvariantInfo),
+                Default = double.Parse(setDemandElement.Attribute("val").Value.Replace(',', '.'), NumberFormatInfo.InvariantInfo)
             };
 
             customerSettings.SetDemandSummer = new RangeSettingViewModel
@@ -475,7 +476,8 @@ namespace Valbetra.Dornezo.Configurator.Utils
                 IsEnabled = bool.Parse(setDemandElementSummer.Attribute("isEnable").Value),
                 Minimum = double.Parse(setDemandElementSummer.Attribute("min").Value.Replace(',', '.'), NumberFormatInfo.InvariantInfo),
                 Maximum = double.Parse(setDemandElementSummer.Attribute("max").Value.Replace(',', '.'), NumberFormatInfo.InvariantInfo),
-                Value = double.Parse(setDemandElementSummer.Attribute("val").Value.Replace(',', '.'), NumberFormatInfo.InvariantInfo)
+                Value = double.Parse(setDemandElementSummer.Attribute("val").Value.Replace(',', '.'), NumberFormatInfo.InvariantInfo),
+                Default = double.Parse(setDemandElementSummer.Attribute("val").Value.Replace(',', '.'), NumberFormatInfo.InvariantInfo)
             };
 
 

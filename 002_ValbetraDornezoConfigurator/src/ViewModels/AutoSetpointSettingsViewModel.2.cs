@@ -130,7 +130,7 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         #endregion
 
         /// <summary>
-        /// TypeReset 0 runs the base reset and reapplies the CustomerSettings RH values. Any other
+        /// TypeReset 0 runs the base reset and reapplies the CustomerSettings RH defaults. Any other
         /// value sets both the winter and the summer RH to the same prmRomIdxRhSetPointval.
         /// </summary>
         public override void OnReset()
@@ -138,8 +138,8 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
             if (systemSettings.CustomerSettings.TypeReset == 0)
             {
                 base.OnReset();
-                Rh.Value = systemSettings.CustomerSettings.SetDemand.Value;
-                RhSummer.Value = systemSettings.CustomerSettings.SetDemandSummer.Value;
+                Rh.Value = systemSettings.CustomerSettings.SetDemand.Default;
+                RhSummer.Value = systemSettings.CustomerSettings.SetDemandSummer.Default;
             }
             else
             {

@@ -816,13 +816,14 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
 
         public override void OnReset()
         {
-            // TypeReset 0 runs the base reset and takes the RH setpoints from SetDemand. Any other
+            // TypeReset 0 runs the base reset and takes the RH setpoints from the defaults that
+            // SetDemand and SetDemandSummer keep, as Rh and RhSummer are those objects. Any other
             // value takes them from the prmRomIdx values and skips base.OnReset.
             if (_systemSettings.CustomerSettings.TypeReset == 0)
             {
                 base.OnReset();
-                Rh.Value = _systemSettings.CustomerSettings.SetDemand.Value;
-                RhSummer.Value = _systemSettings.CustomerSettings.SetDemandSummer.Value;
+                Rh.Value = _systemSettings.CustomerSettings.SetDemand.Default;
+                RhSummer.Value = _systemSettings.CustomerSettings.SetDemandSummer.Default;
             }
             else
             {
