@@ -4,6 +4,7 @@ using System;
 using System.Linq;
 using Valbetra.Dornezo;
 using Valbetra.Dornezo.Configurator.DeviceLogsManager;
+using Valbetra.Dornezo.Configurator.Models;
 using Valbetra.Dornezo.Configurator.Utils;
 using Valbetra.Dornezo.Rtdb.Logs;
 using Xunit;
@@ -30,6 +31,23 @@ using Xunit;
       Assert.True(row.HALByp_F);
       Assert.True(row.HALDI2);
       Assert.False(row.HALDI1);
+
+      // With the bypass relays inverted (state 0x01) the relay columns swap places, each under
+      // its own title; an import, by another converter, puts each value back in its own field,
+      // and a later export under state 0 titles the columns as it writes them again.
+      try
+      {
+        SystemNumberRtdbDataHandler.BypassState = 0x01;
+        var inverted = converter.Convert(storage).ToString();
+        var imported = new HistoryLogCsvConverter().Parse(inverted.Split(new[] { Environment.NewLine }, StringSplitOptions.None)).Single();
+        Assert.Equal(new[] { true, false }, new[] { imported.HALByp_F, imported.HALByp_R });
+        SystemNumberRtdbDataHandler.BypassState = 0;
+        Assert.Equal(csv, converter.Convert(storage).ToString());
+      }
+      finally
+      {
+        SystemNumberRtdbDataHandler.BypassState = 0;
+      }
     }
   }
 }

@@ -66,7 +66,7 @@ namespace Valbetra.Dornezo.Configurator.Utils
             + "{10}\t {11}\t {12}\t {13}\t {14}\t {15}\t {16}\t {17}\t {18}\t";
 
         /// <summary>
-        /// Not readonly because Convert swaps the F and R titles.
+        /// Not readonly because Convert and Parse swap the F and R titles by BypassState.
         /// </summary>
         private string BypassFRelayStatus = Resources.Plot_BypassFTitle;
         private string BypassRRelayStatus = Resources.Plot_BypassRTitle;
@@ -112,16 +112,11 @@ namespace Valbetra.Dornezo.Configurator.Utils
         public StringBuilder Convert(IHistoryStorage storage)
         {
             // When BypassState is 0x01, the F and R titles are swapped here and the F and R values
-            // are swapped in each row, so header and data stay aligned. The swap stays on this
-            // instance, so later calls and header matching in GetColumnId see the swapped titles
-            // too.
+            // are swapped in each row, so header and data stay aligned. Each call sets the titles
+            // from the current state, as Parse does for the header matching in GetColumnId.
             bypassstate = SystemNumberRtdbDataHandler.BypassState;
-            if (bypassstate == 0x01)
-            {
-                BypassFRelayStatus = Resources.Plot_BypassRTitle;
-                BypassRRelayStatus = Resources.Plot_BypassFTitle;
-                                             
-            }
+            BypassFRelayStatus = (bypassstate == 0x01) ? Resources.Plot_BypassRTitle : Resources.Plot_BypassFTitle;
+            BypassRRelayStatus = (bypassstate == 0x01) ? Resources.Plot_BypassFTitle : Resources.Plot_BypassRTitle;
             if (storage == null)
             {
                 throw new ArgumentNullException("storage");
@@ -294,6 +289,9 @@ namespace Valbetra.Dornezo.Configurator.Utils
         {
             Columns[] header = null;
             var result = new List<object[]>();
+            bypassstate = SystemNumberRtdbDataHandler.BypassState;
+            BypassFRelayStatus = (bypassstate == 0x01) ? Resources.Plot_BypassRTitle : Resources.Plot_BypassFTitle;
+            BypassRRelayStatus = (bypassstate == 0x01) ? Resources.Plot_BypassFTitle : Resources.Plot_BypassRTitle;
             foreach (var row in fileContent)
             {
                 if (string.IsNullOrEmpty(row))
