@@ -8,5 +8,11 @@ namespace Valbetra.Dornezo.Configurator.ViewModels
         Low = 0,
         Medium = 1,
         High = 2,
+
+        /// <summary>
+        /// no level set yet
+        /// </summary>
+        ToBeSet = -1,
+        None = ToBeSet,
     }
 }
